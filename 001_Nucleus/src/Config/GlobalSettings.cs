@@ -1,0 +1,9 @@
+namespace Nucleus.Config
+{
+    public class GlobalSettings
+    {
+        public IntConfigVar PlayerResetTime;
+        public IntConfigVar BacteriaSpawnRate;
+        public IntConfigVar PointsBetweenMultiplierIncreases;
+    }
+}

@@ -1,0 +1,9 @@
+using PelraFen.ConfigVariables;
+
+namespace Nucleus.Config
+{
+    public class HomingWeaponSettings : WeaponSettings
+    {
+        public IntConfigVar SeekRadius;
+    }
+}

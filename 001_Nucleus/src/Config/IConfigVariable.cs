@@ -1,0 +1,7 @@
+namespace Nucleus.Config
+{
+    public interface IConfigVariable
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Nucleus.Config
+{
+	public class ProkaryoticSettings : BacteriaSettings
+	{
+	}
+}

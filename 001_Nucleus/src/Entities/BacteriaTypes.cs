@@ -1,0 +1,18 @@
+namespace Nucleus.Entities
+{
+    public enum BacteriaTypes
+    {
+        BloodCell,
+        Jellyfish,
+        Hepatitis,
+        ShieldedHepatitis,
+        Mollusk,
+        ArmouredCarrier,
+        StarDude,
+        TheBlob,
+        LightningBitch,
+        SpikeyBeamBall,
+        CaptureBoss,
+        Tutorial
+    }
+}

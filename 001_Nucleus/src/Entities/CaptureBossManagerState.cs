@@ -1,0 +1,11 @@
+namespace Nucleus.Entities
+{
+    public enum CaptureBossManagerState
+    {
+        Rotating,
+        Reconfiguring,
+        PreparingToFire,
+        Firing,
+        BeserkMode
+    }
+}

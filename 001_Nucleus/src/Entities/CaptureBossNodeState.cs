@@ -1,0 +1,10 @@
+namespace Nucleus.Entities
+{
+    public enum CaptureBossNodeState
+    {
+        ManagerControlled,
+        SpinningUp,
+        Charging,
+        Recovering
+    }
+}

@@ -1,0 +1,22 @@
+using PelraFen.Entities;
+
+namespace Nucleus.Entities
+{
+	public class GivingBirth : IState
+	{
+		private readonly IEntity _entity;
+
+		public GivingBirth(IEntity entity)
+		{
+			_entity = entity;
+		}
+
+		public void Execute()
+		{
+		}
+
+		public void Exit()
+		{
+		}
+	}
+}

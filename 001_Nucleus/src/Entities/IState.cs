@@ -1,0 +1,11 @@
+namespace Nucleus.Entities
+{
+    public interface IState
+    {
+        void Enter();
+
+        void Execute();
+
+        void Exit();
+    }
+}

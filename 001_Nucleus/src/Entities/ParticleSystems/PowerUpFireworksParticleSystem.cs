@@ -1,0 +1,28 @@
+using PelraFen;
+using PelraFen.Particles;
+using Nucleus.Events;
+
+namespace Nucleus.Entities.ParticleSystems
+{
+    public class PowerUpFireworksParticleSystem : ParticleSystemEntity
+    {
+        public PowerUpFireworksParticleSystem()
+        {
+            ParticleSystem = Engine.Instance.LoadContent<ParticleSystem>("particles/powerUpFireworks");
+            GameState.Instance.RenderLayers.EntityLayer.Add(this);
+        }
+
+        public static ParticleSystem ParticleSystem { get; set; }
+
+        public override void Update()
+        {
+            base.Update();
+            ParticleSystem.Update(GlobalState.Time);
+        }
+
+        public override void Draw()
+        {
+            ParticleSystem.Render(GameState.Instance.Camera.Transform);
+        }
+    }
+}

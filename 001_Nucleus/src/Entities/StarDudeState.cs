@@ -1,0 +1,8 @@
+namespace Nucleus.Entities
+{
+    public enum StarDudeState
+    {
+        Attacking,
+        DodgingFire
+    }
+}

@@ -1,0 +1,10 @@
+using PelraFen.Entities;
+using PelraFen.Events;
+
+namespace Nucleus.Events
+{
+    public class BacteriaSpawnedEvent : EventBase<BacteriaSpawnedEvent>
+    {
+        public IEntity Entity { get; set; }
+    }
+}

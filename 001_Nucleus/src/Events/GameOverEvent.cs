@@ -1,0 +1,9 @@
+using PelraFen.Events;
+
+namespace Nucleus.Events
+{
+    public class GameOverEvent : EventBase<GameOverEvent>
+    {
+        public GameOverReason Reason { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Nucleus.Events
+{
+    public enum GameOverReason
+    {
+        NucleusDied,
+        PlayerOutOfLives
+    }
+}

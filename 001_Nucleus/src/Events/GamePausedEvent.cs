@@ -1,0 +1,9 @@
+using PelraFen.Events;
+
+namespace Nucleus.Events
+{
+    public class GamePausedEvent : EventBase<GamePausedEvent>
+    {
+        public bool PausedForGuide { get; set; }
+    }
+}

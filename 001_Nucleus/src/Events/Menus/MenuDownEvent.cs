@@ -1,0 +1,8 @@
+using PelraFen.Events;
+
+namespace Nucleus.Events.Menus
+{
+    public class MenuDownEvent : EventBase<MenuDownEvent>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using PelraFen.Events;
+
+namespace Nucleus.Events
+{
+    public class SpeedBoostEvent : EventBase<SpeedBoostEvent>
+    {
+    }
+}

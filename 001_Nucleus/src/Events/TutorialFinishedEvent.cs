@@ -1,0 +1,7 @@
+using PelraFen.Events;
+
+namespace Nucleus.Events
+{
+	public class TutorialFinishedEvent : EventBase<TutorialFinishedEvent>
+	{ }
+}

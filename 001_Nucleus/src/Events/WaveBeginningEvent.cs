@@ -1,0 +1,9 @@
+using PelraFen.Events;
+
+namespace Nucleus.Events
+{
+    public class WaveBeginningEvent : EventBase<WaveBeginningEvent>
+    {
+        public int WaveNumber { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Highscores2
+{
+    public delegate void HighscoreEventHandler(object sender, HighscoreEventArgs e);
+}

@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+
+namespace Nucleus.Input
+{
+    public class KeyboardControllerAdapter : IControllerAdapter
+    {
+        private KeyboardState _previousState;
+        private Dictionary<InputAction, Keys> _inputMappings;
+
+        public KeyboardControllerAdapter()
+        {
+            _inputMappings = new Dictionary<InputAction, Keys>();
+        }
+
+        public bool IsActionActive(InputAction inputAction)
+        {
+            KeyboardState state = Keyboard.GetState();
+            Keys input = MapActionToInput(inputAction);
+            bool result = state.IsKeyDown(input) && _previousState.IsKeyDown(input) == false;
+            _previousState = state;
+            return result;
+        }
+
+        public bool IsActionHeld(InputAction inputAction)
+        {
+            KeyboardState state = Keyboard.GetState();
+            Keys input = MapActionToInput(inputAction);
+            return state.IsKeyDown(input);
+
+        }
+
+        public Microsoft.Xna.Framework.Vector2 GetVirtualThumbstickVector(ThumbStick thumbStick)
+        {
+            KeyboardState state = Keyboard.GetState();
+            Vector2 push = new Vector2();
+            if (thumbStick == ThumbStick.Left)
+            {
+                if (state.IsKeyDown(Keys.A)) { push.X -= 1; }
+                if (state.IsKeyDown(Keys.D)) { push.X += 1; }
+                if (state.IsKeyDown(Keys.W)) { push.Y += 1; }
+                if (state.IsKeyDown(Keys.S)) { push.Y -= 1; }
+            }
+            else if(thumbStick == ThumbStick.Right)
+            {
+                if (state.IsKeyDown(Keys.Left)) { push.X -= 1; }
+                if (state.IsKeyDown(Keys.Right)) { push.X += 1; }
+                if (state.IsKeyDown(Keys.Up)) { push.Y += 1; }
+                if (state.IsKeyDown(Keys.Down)) { push.Y -= 1; }
+            }
+
+            return push;
+        }
+
+        public void Update()
+        {
+        }
+
+        public bool IsAnythingPressed()
+        {
+            KeyboardState state = Keyboard.GetState();
+            if (state != _previousState) { return true; }
+            
+            return false;
+        }
+
+        public void ClearMappings()
+        {
+            _inputMappings.Clear();
+        }
+
+        public void AddMapping(InputAction action, object input)
+        {
+            _inputMappings.Add(action, (Keys)input);
+        }
+
+
+        public bool WasActionReleased(InputAction inputAction)
+        {
+            return false;
+        }
+
+        public IEnumerable<InputAction> GetHeldActions()
+        {
+            return Enumerable.Empty<InputAction>();
+        }
+
+        private Keys MapActionToInput(InputAction inputAction)
+        {
+            return _inputMappings[inputAction];
+        }
+    }
+}

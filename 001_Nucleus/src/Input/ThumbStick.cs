@@ -1,0 +1,13 @@
+using PelraFen;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+
+namespace Nucleus.Input
+{
+    public enum ThumbStick
+    {
+        Left,
+
+        Right
+    }
+}

@@ -1,0 +1,8 @@
+using PelraFen.Events;
+
+namespace Nucleus
+{
+    public class LevelCompleteEvent: EventBase<LevelCompleteEvent>
+    {
+    }
+}

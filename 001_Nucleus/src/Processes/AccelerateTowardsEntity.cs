@@ -1,0 +1,37 @@
+using PelraFen.Entities;
+using PelraFen.Processes;
+using Microsoft.Xna.Framework;
+
+namespace Nucleus.Processes
+{
+    public class AccelerateTowardsEntity : ProcessBase<AccelerateTowardsEntity>
+    {
+        private IEntity _entity;
+        private IEntity _target;
+        private float _acceleration;
+        private float _velocity;
+        private float _maxSpeed;
+
+        public static AccelerateTowardsEntity Create(IEntity entity, IEntity target, float acceleration, float maxSpeed)
+        {
+            AccelerateTowardsEntity process = New();
+            process._entity = entity;
+            process._target = target;
+            process._acceleration = acceleration;
+            process._maxSpeed = maxSpeed;
+            return process;
+        }
+
+        public override void Update(int time)
+        {
+            Vector2 position = _entity.Position;
+            Vector2 direction = _target.Position - position;
+            direction.Normalize();
+            float delta = (time - StartTime)/1000f;
+            _velocity += _acceleration*delta;
+            _velocity = MathHelper.Clamp(_velocity, 0, _maxSpeed);
+            position += direction*_velocity*delta;
+            _entity.Position = position;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Nucleus
+{
+    public enum RepeatBehaviour
+    {
+        Forever,
+        Never
+    }
+}

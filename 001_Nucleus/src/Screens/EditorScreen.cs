@@ -1,0 +1,6 @@
+namespace Nucleus.Screens
+{
+    public class EditorScreen : Screen
+    {
+    }
+}

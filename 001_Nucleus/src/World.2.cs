@@ -1,0 +1,15 @@
+using PelraFen.Collision;
+using Microsoft.Xna.Framework;
+
+namespace Nucleus
+{
+    public class World
+    {
+        
+        public float WorldRadius { get; set; }
+
+        public Vector2 WorldCenter { get; set; }
+
+        public CollisionGrid CollisionGrid { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PelraFen.Config
+{
+    public interface IConfigVariable
+    {
+       string Name { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PelraFen.Events
+{
+    public interface IEvent
+    {
+        void Release();
+    }
+}

@@ -1,0 +1,7 @@
+namespace PelraFen
+{
+    public interface IUpdateable
+    {
+        void Update();
+    }
+}

@@ -1,0 +1,7 @@
+namespace PelraFen.Paths
+{
+    public interface IPath
+    {
+        MotionData Move(float speed);
+    }
+}

@@ -1,0 +1,10 @@
+namespace PelraFen.Resources
+{
+    /// <summary>
+    /// Pooled resource.
+    /// </summary>
+    public interface IPool
+    {
+        void Clear();
+    }
+}

@@ -1,0 +1,10 @@
+using PelraFen.Collision;
+using PelraFen.Renderer;
+
+namespace PelraFen.ScreenManagement
+{
+    public interface IScreen
+    {
+        void Draw();
+    }
+}

@@ -1,0 +1,10 @@
+namespace PelraFen.ScreenManagement
+{
+    public enum ScreenState
+    {
+        TransitionOn,
+        Active,
+        TransitionOff,
+        Hidden
+    }
+}

@@ -1,0 +1,7 @@
+namespace PelraFen.Utility
+{
+    public enum EasingType
+    {
+        EaseOutCubic,
+    }
+}
