@@ -1,7 +1,6 @@
 using System;
 using PelraFen;
 using PelraFen.Entities;
-using PelraFen.Geometry;
 using PelraFen.Steering;
 using Microsoft.Xna.Framework;
 using Nucleus.Entities;

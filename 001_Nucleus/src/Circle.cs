@@ -31,5 +31,11 @@ namespace Nucleus
         {
             return _sphere.Intersects(ray);
         }
+
+        public float? Intersects(IShape shape)
+        {
+            var penetration = Radius + shape.Radius - Vector2.Distance(Position, shape.Position);
+            return penetration > 0 ? penetration : (float?)null;
+        }
     }
 }

@@ -1,6 +1,5 @@
 using PelraFen.Effects;
 using PelraFen.Entities;
-using PelraFen.Pipeline;
 using Microsoft.Xna.Framework;
 using Nucleus.Events;
 

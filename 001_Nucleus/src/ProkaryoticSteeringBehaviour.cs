@@ -1,6 +1,5 @@
 using System;
 using PelraFen;
-using PelraFen.Math;
 using Microsoft.Xna.Framework;
 using Nucleus.Entities;
 

@@ -40,11 +40,4 @@ namespace Nucleus
 	{
 
 	}
-
-	public interface IPropertyAnimator<T> : IPropertyAnimator
-	{
-		T Value { get; set; }
-		bool EqualsValue(T value);
-		T Lerp(T from, T to, int duration, int time);
-	}
 }

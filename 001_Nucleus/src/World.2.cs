@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 
 namespace Nucleus
 {
-    public class World
+    public partial class World
     {
         
         public float WorldRadius { get; set; }

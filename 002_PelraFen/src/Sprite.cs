@@ -163,6 +163,11 @@ namespace PelraFen
              Origin = new Vector2(OriginalOrigin.X*(originRescaleX), OriginalOrigin.Y*(originRescaleY));
         }
 
+        public Sprite Clone()
+        {
+            return Clone(true);
+        }
+
         public Sprite Clone(bool cloneMaterial)
         {
             Sprite clone = Sprite.New();

@@ -1,4 +1,3 @@
-using PelraFen.Configuration;
 
 namespace Nucleus.Config
 {

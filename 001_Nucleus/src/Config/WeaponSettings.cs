@@ -1,4 +1,3 @@
-using PelraFen.ConfigVariables;
 
 namespace Nucleus.Config
 {

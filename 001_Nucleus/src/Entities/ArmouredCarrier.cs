@@ -4,12 +4,13 @@ using PelraFen.Effects;
 using PelraFen.Events;
 using PelraFen.Particles;
 using PelraFen.Physics;
-using PelraFen.Pipeline;
 using PelraFen.Processes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Nucleus.Events;
 using Nucleus.Processes;
+using Nucleus.Config;
+using PelraFen.Entities;
 
 namespace Nucleus.Entities
 {

@@ -4,7 +4,6 @@ using PelraFen.Collision;
 using PelraFen.Debug;
 using PelraFen.Entities;
 using PelraFen.Events;
-using PelraFen.Lights;
 using PelraFen.Particles;
 using PelraFen.Processes;
 using PelraFen.Steering;

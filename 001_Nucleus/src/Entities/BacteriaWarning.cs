@@ -18,7 +18,7 @@ namespace Nucleus.Entities
         {
             Collidable = false;
 
-            Sprite = Engine.Instance.LoadContent<Sprite>(@"Sprites\BacteriaWarning").Clone(shared: false);
+            Sprite = Engine.Instance.LoadContent<Sprite>(@"Sprites\BacteriaWarning").Clone(true);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using PelraFen.Collision;
 using PelraFen.Effects;
 using PelraFen.Entities;
 using PelraFen.Physics;
-using PelraFen.Pipeline;
 using PelraFen.Steering;
 using PelraFen.Steering.Behaviours;
 using Microsoft.Xna.Framework;

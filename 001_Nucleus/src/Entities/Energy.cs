@@ -4,6 +4,7 @@ using PelraFen.Collision;
 using PelraFen.Entities;
 using Microsoft.Xna.Framework;
 using Nucleus.Processes;
+using PelraFen.Processes;
 
 namespace Nucleus.Entities
 {

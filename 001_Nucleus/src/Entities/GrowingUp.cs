@@ -11,6 +11,10 @@ namespace Nucleus.Entities
 			_entity = entity;
 		}
 
+		public void Enter()
+		{
+		}
+
 		public void Execute()
 		{
 			var grandParent = ((TheBlob) _entity).Parent;

@@ -8,6 +8,7 @@ using PelraFen.Steering;
 using PelraFen.Steering.Behaviours;
 using Microsoft.Xna.Framework;
 using Nucleus.Config;
+using Nucleus.Events;
 
 namespace Nucleus.Entities
 {

@@ -6,6 +6,8 @@ namespace Nucleus.Entities
     {
         int ManaAmount { get; }
 
+        Vector2 Position { get; }
+
         int Points { get; }
 
         bool IsActive { get; }

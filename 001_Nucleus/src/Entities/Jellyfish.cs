@@ -1,6 +1,5 @@
 using System;
 using PelraFen;
-using PelraFen.Audio;
 using PelraFen.Collision;
 using PelraFen.Effects;
 using PelraFen.Entities;

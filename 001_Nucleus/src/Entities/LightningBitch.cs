@@ -1,6 +1,5 @@
 using PelraFen;
 using PelraFen.Collision;
-using PelraFen.Pipeline;
 using PelraFen.Steering;
 using PelraFen.Steering.Behaviours;
 using Microsoft.Xna.Framework;

@@ -8,9 +8,9 @@ using PelraFen.Effects;
 using PelraFen.Entities;
 using PelraFen.Particles;
 using PelraFen.Processes;
-using PelraFen.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using PelraFen.Events;
 
 namespace Nucleus.Entities
 {

@@ -3,7 +3,6 @@ using PelraFen.Collision;
 using PelraFen.Entities;
 using PelraFen.Particles;
 using PelraFen.Renderer;
-using PelraFen.Sprites;
 using Microsoft.Xna.Framework;
 
 namespace Nucleus.Entities

@@ -1,6 +1,5 @@
 using PelraFen;
 using PelraFen.Entities;
-using PelraFen.Sprites;
 
 namespace Nucleus.Entities
 {

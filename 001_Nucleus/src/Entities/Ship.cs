@@ -12,6 +12,7 @@ using Microsoft.Xna.Framework.Audio;
 using Nucleus.Config;
 using Nucleus.Events;
 using Nucleus.Processes;
+using Ray = PelraFen.Collision.Ray;
 
 namespace Nucleus.Entities
 {
@@ -131,7 +132,7 @@ namespace Nucleus.Entities
 
             GameState.Instance.MineCount -= 1;
 
-            var entity = New<Mine>();
+            var entity = Entity<Mine>.New();
             entity.Position = Position;
             entity.Direction = Direction;
 
@@ -355,7 +356,7 @@ namespace Nucleus.Entities
 
             _isDead = true;
             EventManager.RaiseEvent(EventBase<ShipDestroyedEvent>.New());
-            var explosion = New<OneShotParticleEntity>();
+            var explosion = Entity<OneShotParticleEntity>.New();
             explosion.ParticleSystem = _deathExplosionParticleSystem;
             explosion.Position = Position;
             explosion.Lifetime = 2000;

@@ -1,4 +1,3 @@
-using PelraFen.Effects.Fluids;
 using PelraFen;
 using PelraFen.Entities;
 using Microsoft.Xna.Framework.Content;

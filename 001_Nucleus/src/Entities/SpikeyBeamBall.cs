@@ -317,8 +317,8 @@ namespace Nucleus.Entities
 
             Sprite.Color = Color.Red;
 
-            var toRedProcess = Processes.Wait.Create(300);
-            toRedProcess.Then(Processes.CallBack.Create(ChangeTintToWhite));
+            var toRedProcess = global::Nucleus.Processes.Wait.Create(300);
+            toRedProcess.Then(global::Nucleus.Processes.CallBack.Create(ChangeTintToWhite));
 
             PelraFen.Processes.ProcessManager.Attach(toRedProcess);
         }

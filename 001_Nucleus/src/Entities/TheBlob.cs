@@ -44,7 +44,7 @@ namespace Nucleus.Entities
 			_canSpawnChildren = true;
 		}
 
-		public TheBlob Parent { get; set; }
+		public TheBlob Parent { get { return _parent; } set { _parent = value; } }
 
 		public int GridIndex { get; set; }
 
@@ -52,6 +52,7 @@ namespace Nucleus.Entities
 		{
 			base.ResetInstance();
 			_canSpawnChildren = true;
+			_parent = null;
 		}
 
 		public override void Spawn()

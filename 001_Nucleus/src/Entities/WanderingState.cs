@@ -4,6 +4,9 @@ using PelraFen.Collision;
 using PelraFen.Entities;
 using PelraFen.Steering;
 using PelraFen.Utility;
+using PelraFen.Processes;
+using PelraFen.Steering.Behaviours;
+using Nucleus.Processes;
 
 namespace Nucleus.Entities
 {
@@ -21,6 +24,19 @@ namespace Nucleus.Entities
 		}
 
 		public int Duration { get; set; }
+
+		public void Enter()
+		{
+			var stayInsideCircle = StayInsideCircleBehaviour.New();
+			stayInsideCircle.Radius = GameState.Instance.World.WorldRadius;
+			stayInsideCircle.CircleCenter = GameState.Instance.World.WorldCenter;
+
+			var vehicle = SimpleVehicle.New(WanderingBehaviour.New(), stayInsideCircle);
+			vehicle.Position = _entity.Position;
+			_steeringComponent = GameContext.Current.SteeringManager.CreateAndRegisterComponent(_entity, vehicle);
+
+			ProcessManager.Attach(ScaleEntity.Create(_entity, _entity.Scale, _targetScale, Duration));
+		}
 
 		public void Execute()
 		{

@@ -1,6 +1,5 @@
 using PelraFen;
 using PelraFen.Entities;
-using PelraFen.Pipeline;
 using PelraFen.Utility;
 using Microsoft.Xna.Framework;
 

@@ -1,7 +1,6 @@
 using System;
 using PelraFen;
 using PelraFen.Collision;
-using PelraFen.Common;
 using PelraFen.Entities;
 using Microsoft.Xna.Framework;
 using Nucleus.Config;

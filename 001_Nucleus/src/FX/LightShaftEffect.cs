@@ -1,6 +1,5 @@
 using PelraFen;
 using PelraFen.Effects;
-using PelraFen.Rendering;
 
 namespace Nucleus.FX
 {

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Storage;
 using PelraFen;
-using PelraFen.Sprites;
 
 namespace Highscores2
 {

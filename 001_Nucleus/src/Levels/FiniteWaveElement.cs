@@ -4,6 +4,7 @@ using PelraFen.Events;
 using Microsoft.Xna.Framework;
 using Nucleus.Entities;
 using Nucleus.Events;
+using PelraFen.Entities;
 
 namespace Nucleus.Levels
 {

@@ -2,7 +2,6 @@ using PelraFen;
 using PelraFen.Effects;
 using PelraFen.Entities;
 using PelraFen.Renderer;
-using PelraFen.Sprites;
 using Microsoft.Xna.Framework;
 using Nucleus.Entities;
 

@@ -54,7 +54,7 @@ namespace Nucleus.Screens
             Engine.Instance.RenderScene(new SceneDefinition
                                         {
                                             ClearScreen = false,
-                                            ClearColor = new Color(0, 0, 0, _clearColor),
+                                            ClearColor = new Color(0, 0, 0, (int)_clearColor),
                                             Transform = Matrix.Identity
                                         });
         }

@@ -147,7 +147,7 @@ namespace Nucleus.Screens
 				new SceneDefinition()
 					{ 
 						ClearScreen = false,
-						ClearColor = new Color(0, 0, 0, this._clearColor),
+						ClearColor = new Color(0, 0, 0, (int)this._clearColor),
 						Transform = Matrix.Identity
 					});
 

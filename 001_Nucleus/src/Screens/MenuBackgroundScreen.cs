@@ -1,4 +1,3 @@
-using PelraFen.Screens;
 using Microsoft.Xna.Framework;
 
 namespace Nucleus.Screens

@@ -9,7 +9,6 @@ using Nucleus.Entities;
 using Nucleus.Events;
 using Nucleus.Input;
 using Nucleus.Processes;
-using Nucleus.Resources;
 
 
 namespace Nucleus.Screens

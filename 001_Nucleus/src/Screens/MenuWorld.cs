@@ -1,6 +1,4 @@
-using Nucleus.Effects.Fluids;
 using Nucleus.Entities;
-using Nucleus.Fluid;
 using Nucleus.FX.Bloom;
 using Nucleus.Scenes;
 using PelraFen;

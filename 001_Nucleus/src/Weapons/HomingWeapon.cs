@@ -6,7 +6,6 @@ using PelraFen.Resources;
 using Microsoft.Xna.Framework;
 using Nucleus.Entities;
 using Nucleus.FX;
-using Nucleus.Resources;
 using Nucleus.Config;
 
 namespace Nucleus.Weapons

@@ -5,6 +5,7 @@ using PelraFen.Entities;
 using PelraFen.Particles;
 using Microsoft.Xna.Framework;
 using Nucleus.Entities;
+using Ray = PelraFen.Collision.Ray;
 
 namespace Nucleus.Weapons
 {

@@ -1,5 +1,4 @@
 using System;
-using Nucleus.Core;
 using Nucleus.Entities;
 using Microsoft.Xna.Framework;
 using Nucleus.Config;
@@ -11,7 +10,6 @@ using PelraFen.Resources;
 using Nucleus.Processes;
 using PelraFen.Effects;
 using PelraFen.Processes;
-using PelraFen.Screens;
 
 namespace Nucleus.Weapons
 {

@@ -4,7 +4,8 @@ namespace PelraFen.Effects
     {
         public override void SetValue()
         {
-            Parameter.SetValue(Value);
+            for (var i = 0; i < Value.Length; ++i)
+                Parameter.Elements[i].SetValue(Value[i]);
         }
 
         public override void Lerp(ref bool[] from, ref bool[] to, float amount)

@@ -10,7 +10,8 @@ namespace PelraFen.Effects
     {
         public override void SetValue()
         {
-            Parameter.SetValue(Value);
+            for (var i = 0; i < Value.Length; ++i)
+                Parameter.Elements[i].SetValue(Value[i]);
         }
 
         public override void Lerp(ref Quaternion[] from, ref Quaternion[] to, float amount)

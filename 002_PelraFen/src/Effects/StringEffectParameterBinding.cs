@@ -1,5 +1,5 @@
 /*
- * Links a string to a shader parameter. SetValue hands the current Value to Parameter, and Clone
+ * Links a string to a shader parameter. SetValue sets nothing, as MonoGame has no string parameters, and Clone
  * copies only ParameterName into a fresh binding.
  */
 namespace PelraFen.Effects
@@ -8,7 +8,7 @@ namespace PelraFen.Effects
     {
         public override void SetValue()
         {
-            Parameter.SetValue(Value);
+            // MonoGame effects have no string parameters to set.
         }
 
         public override void Lerp(ref string from, ref string to, float amount)

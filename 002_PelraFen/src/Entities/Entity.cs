@@ -6,7 +6,6 @@ using PelraFen.Effects;
 using PelraFen.Physics;
 using PelraFen.Processes;
 using PelraFen.Resources;
-using PelraFen.Resources.ContentStorage;
 using Microsoft.Xna.Framework;
 
 #endregion

@@ -3,7 +3,6 @@
 using System;
 using PelraFen.Effects;
 using PelraFen.Renderer;
-using PelraFen.Resources.ContentStorage;
 using PelraFen.Utility;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -70,8 +70,6 @@ namespace PelraFen.Renderer {
                     BufferUsage.WriteOnly);
                 _vertexBufferPosition = 0;
 
-                // If the device loses this buffer's contents, the write position restarts at zero.
-                _vertexBuffer.ContentLost += delegate { _vertexBufferPosition = 0; };
             }
 
             if ((_indexBuffer == null) || _indexBuffer.IsDisposed) {
@@ -87,11 +85,6 @@ namespace PelraFen.Renderer {
                 _indexBuffer.SetData(CreateIndexData());
 
                 _indexBufferPosition = 0;
-
-                _indexBuffer.ContentLost += delegate {
-                    _indexBufferPosition = 0;
-                    _indexBuffer.SetData(CreateIndexData());
-                };
             }
 
             _vertices = new Textured2DVertex[_vertexBufferSize];

@@ -5,7 +5,6 @@
 using System;
 using PelraFen.Content;
 using PelraFen.Debug;
-using PelraFen.Materials;
 using PelraFen.Resources;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -10,7 +10,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Box2D.XNA;
 using Microsoft.Xna.Framework;
 using PelraFen.Debug;
 using PelraFen.Entities;
@@ -127,8 +126,10 @@ namespace PelraFen.Steering
 
         private void UpdateComponents()
         {
+#if XBOX
             // Pins the worker to hardware thread 4 through the Xbox 360 threading API.
             Thread.CurrentThread.SetProcessorAffinity(4); // here, we're only using one of the CPUs.
+#endif
             while (true)
             {
                 _waitForStartOfProcessing.WaitOne();

@@ -3,5 +3,10 @@ namespace PelraFen.Utility
     public enum EasingType
     {
         EaseOutCubic,
+        Linear,
+        Quadratic,
+        EaseInCubic,
+        SineIn,
+        QuintOut,
     }
 }

@@ -5,7 +5,6 @@
  */
 namespace PelraFen.Utility
 {
-    using Box2D.XNA;
 
     using Microsoft.Xna.Framework;
 

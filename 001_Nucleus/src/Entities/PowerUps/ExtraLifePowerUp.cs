@@ -2,9 +2,7 @@ using PelraFen;
 using PelraFen.Collision;
 using PelraFen.Entities;
 using PelraFen.Events;
-using PelraFen.Rendering;
 using Microsoft.Xna.Framework;
-using Nucleus.Entities.Particles;
 using Nucleus.Events;
 
 namespace Nucleus.Entities.PowerUps

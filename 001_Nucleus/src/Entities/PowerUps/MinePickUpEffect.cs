@@ -1,9 +1,7 @@
 using PelraFen;
 using PelraFen.Entities;
-using PelraFen.Pipeline;
 using Microsoft.Xna.Framework;
 using Nucleus.Processes;
-using Nucleus.Rendering.Transformations;
 using Nucleus.Screens;
 
 namespace Nucleus.Entities.PowerUps

@@ -9,6 +9,7 @@ using PelraFen.Entities;
 using Microsoft.Xna.Framework;
 using Nucleus.Entities.ParticleSystems;
 using Nucleus.Events;
+using PelraFen.Events;
 
 namespace Nucleus.Entities.PowerUps
 {

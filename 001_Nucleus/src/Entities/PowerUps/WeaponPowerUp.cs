@@ -1,5 +1,4 @@
 using Nucleus.Events;
-using Nucleus.Fluid;
 using PelraFen;
 using PelraFen.Collision;
 using PelraFen.Entities;

@@ -1,6 +1,5 @@
 using PelraFen;
 using PelraFen.Entities;
-using PelraFen.Sprites;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -7,11 +7,8 @@ using PelraFen.Entities;
 using PelraFen.Events;
 using PelraFen.Processes;
 using PelraFen.Renderer;
-using PelraFen.Sprites;
-using PelraFen.Types;
 using Microsoft.Xna.Framework;
 using Nucleus.Processes;
-using Nucleus.Renderer.RenderStates;
 
 namespace Nucleus.Entities.Tutorial
 {

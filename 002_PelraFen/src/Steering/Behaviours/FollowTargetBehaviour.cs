@@ -2,7 +2,6 @@
  * Steers a vehicle toward an entity by seeking that entity's position each time the force is
  * calculated; it draws no debug output.
  */
-using Box2D.XNA;
 using Microsoft.Xna.Framework;
 using PelraFen.Debug;
 using PelraFen.Entities;

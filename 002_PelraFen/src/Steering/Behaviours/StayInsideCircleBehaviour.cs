@@ -5,7 +5,6 @@
  * them.
  */
 using System.Collections.Generic;
-using Box2D.XNA;
 using Microsoft.Xna.Framework;
 using PelraFen.Debug;
 using PelraFen.Physics;

@@ -1,0 +1,9 @@
+namespace PelraFen.Debug
+{
+    /// <summary>
+    /// The frame profiler that GameContext can hold; nothing sets or reads one.
+    /// </summary>
+    public class TimeRuler
+    {
+    }
+}

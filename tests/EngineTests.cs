@@ -1,0 +1,196 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using PelraFen.Collision;
+using PelraFen.Effects;
+using PelraFen.Events;
+using PelraFen.Processes;
+using PelraFen.Utility;
+using Xunit;
+using Ray = PelraFen.Collision.Ray;
+
+// The engine and the game keep their state in statics (events, processes, pools): tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public class EngineTests
+    {
+        private class Collidable : ICollidable
+        {
+            public Collidable(float x, float y, float radius, ushort category)
+            {
+                CollisionsActive = true;
+                CollisionCircle = new BoundingCircle { Position = new Vector2(x, y), Radius = radius };
+                CollisionFilter = new CollisionFilter { CollisionGroup = category, Category = category, Mask = 0xFFFF };
+            }
+
+            public bool CollisionsActive { get; set; }
+            public BoundingCircle CollisionCircle { get; set; }
+            public ProxyNode ProxyNode { get; set; }
+            public CollisionFilter CollisionFilter { get; set; }
+            public bool CausesDamageOnImpact { get; set; }
+            public int ContactDamage { get; set; }
+            public void HandleCollision(CollisionInfo collisionInfo) { }
+        }
+
+        private static readonly CollisionFilter Query = new CollisionFilter { CollisionGroup = 99, Category = 1, Mask = 0xFFFF };
+
+        [Fact]
+        public void AreaCheckReturnsEveryOverlappingCollidableAndGrowsItsResult()
+        {
+            var grid = new CollisionGrid(100, 1000, 1000);
+            var inside = new List<Collidable>();
+            for (var i = 0; i < 40; i++)
+            {
+                var c = new Collidable(500 + i, 500, 10, 1);
+                inside.Add(c);
+                grid.AddObject(c);
+            }
+            grid.AddObject(new Collidable(900, 900, 10, 1));
+            grid.Update();
+
+            var result = new CollisionCheckResult();
+            grid.AreaCheck(new BoundingCircle { Position = new Vector2(500, 500), Radius = 100 }, Query, result);
+
+            Assert.Equal(40, result.NumNodes);
+            // newest first, as the grid lists its nodes
+            Assert.Same(inside[39], result.ProxyNodes[0].Collidable);
+
+            grid.AreaCheck(new BoundingCircle { Position = new Vector2(100, 100), Radius = 10 }, Query, result);
+            Assert.Equal(0, result.NumNodes);
+        }
+
+        [Fact]
+        public void SweepSphereFindsWhatLiesOnTheRayAndStopsAtTheFirstWhenAsked()
+        {
+            var grid = new CollisionGrid(100, 1000, 1000);
+            var near = new Collidable(300, 150, 20, 1);
+            var far = new Collidable(600, 150, 20, 1);
+            var off = new Collidable(600, 600, 20, 1);
+            grid.AddObject(near);
+            grid.AddObject(far);
+            grid.AddObject(off);
+            grid.Update();
+
+            var ray = new Ray { Position = new Vector2(50, 150), Direction = Vector2.UnitX, Length = 800 };
+            var result = new CollisionCheckResult();
+            grid.SweepSphere(ray, 5, Query, result);
+            Assert.Equal(2, result.NumNodes);
+
+            grid.SweepSphere(ray, 5, Query, result, true);
+            Assert.Equal(1, result.NumNodes);
+            Assert.Same(near, result.ProxyNodes[0].Collidable);
+
+            grid.Active = false;
+            grid.SweepSphere(ray, 5, Query, result);
+            Assert.Equal(0, result.NumNodes);
+        }
+
+        [Fact]
+        public void FastRandomStaysWithinItsBounds()
+        {
+            var random = new FastRandom(1234);
+            var seen = new HashSet<int>();
+            for (var i = 0; i < 10000; i++)
+            {
+                var d = random.NextDouble();
+                Assert.InRange(d, 0.0, 0.999999999);
+                var n = random.Next(3, 7);
+                Assert.InRange(n, 3, 6);
+                seen.Add(n);
+                Assert.InRange(random.Next(5), 0, 4);
+            }
+            Assert.Equal(4, seen.Count);
+        }
+
+        [Theory]
+        [InlineData(EasingType.EaseOutCubic)]
+        [InlineData(EasingType.Linear)]
+        [InlineData(EasingType.Quadratic)]
+        [InlineData(EasingType.EaseInCubic)]
+        [InlineData(EasingType.SineIn)]
+        [InlineData(EasingType.QuintOut)]
+        public void EveryEasingRunsFromItsStartToItsEndValue(EasingType type)
+        {
+            Assert.Equal(2f, Easing.Ease(type, 0, 2, 10, 500), 3);
+            Assert.InRange(Easing.Ease(type, 250, 2, 10, 500), 2.001f, 9.999f);
+            Assert.Equal(10f, Easing.Ease(type, 500, 2, 10, 500), 3);
+            // past its duration a curve stays at its end value
+            Assert.Equal(10f, Easing.Ease(type, 800, 2, 10, 500), 3);
+        }
+
+        private class RaisedEvent : EventBase<RaisedEvent>
+        {
+            public int Value;
+        }
+
+        [Fact]
+        public void EventsReachSubscribersUntilTheUnsubscriptionIsApplied()
+        {
+            EventManager.Reset();
+            var received = new List<int>();
+            System.Action<IEvent> handler = e => received.Add(((RaisedEvent)e).Value);
+            EventManager.Subscribe<RaisedEvent>(handler);
+
+            EventManager.RaiseEvent(RaisedEvent.New(e => e.Value = 1));
+            EventManager.Unsubscribe<RaisedEvent>(handler);
+            EventManager.RaiseEvent(RaisedEvent.New(e => e.Value = 2));
+            EventManager.Update();
+            EventManager.RaiseEvent(RaisedEvent.New(e => e.Value = 3));
+
+            Assert.Equal(new[] { 1, 2 }, received);
+        }
+
+        private class TimedProcess : ProcessBase<TimedProcess>
+        {
+            public static List<string> Log = new List<string>();
+            public string Name;
+            public int Duration;
+
+            public override void Update(int time)
+            {
+                Log.Add(Name + "@" + (time - StartTime));
+                if (time - StartTime >= Duration) Alive = false;
+            }
+        }
+
+        [Fact]
+        public void ProcessesRunFromTheirStartTimeAndHandOnToTheNext()
+        {
+            TimedProcess.Log.Clear();
+            var first = TimedProcess.New();
+            first.Name = "a";
+            first.Duration = 100;
+            var second = TimedProcess.New();
+            second.Name = "b";
+            second.Duration = 0;
+            first.Then(second);
+            ProcessManager.Attach(first);
+
+            ProcessManager.Update(1000);
+            ProcessManager.Update(1100);
+            ProcessManager.Update(1200);
+            ProcessManager.Update(1300);
+
+            Assert.Equal(new[] { "a@0", "a@100", "b@0" }, TimedProcess.Log);
+        }
+
+        [Fact]
+        public void MaterialSortKeyPacksEffectTextureAndBlendAndACloneKeepsItsOwnBindings()
+        {
+            var material = new Material { EffectHandle = 2, BlendStateHandle = 1 };
+            material.TextureHandles.Add(5);
+            material.TextureHandle = 5;
+            var binding = new MatrixEffectParameterBinding { ParameterName = "MatrixTransform" };
+            material.EffectParameterBindings.Add(binding);
+
+            Assert.Equal(0x08050400u, material.GetMaterialSortKey());
+
+            material.EffectHandle = 0;
+            var clone = material.Clone(false);
+            Assert.Equal(0x00050000u, clone.GetMaterialSortKey());
+            Assert.Equal("MatrixTransform", clone.EffectParameterBindings[0].ParameterName);
+            Assert.NotSame(binding, clone.EffectParameterBindings[0]);
+        }
+    }
+}
