@@ -8,6 +8,7 @@ namespace Nucleus.Input
     public class KeyboardControllerAdapter : IControllerAdapter
     {
         private KeyboardState _previousState;
+        private KeyboardState _currentState;
         private Dictionary<InputAction, Keys> _inputMappings;
 
         public KeyboardControllerAdapter()
@@ -17,16 +18,13 @@ namespace Nucleus.Input
 
         public bool IsActionActive(InputAction inputAction)
         {
-            KeyboardState state = Keyboard.GetState();
             Keys input = MapActionToInput(inputAction);
-            bool result = state.IsKeyDown(input) && _previousState.IsKeyDown(input) == false;
-            _previousState = state;
-            return result;
+            return _currentState.IsKeyDown(input) && _previousState.IsKeyDown(input) == false;
         }
 
         public bool IsActionHeld(InputAction inputAction)
         {
-            KeyboardState state = Keyboard.GetState();
+            KeyboardState state = _currentState;
             Keys input = MapActionToInput(inputAction);
             return state.IsKeyDown(input);
 
@@ -34,7 +32,7 @@ namespace Nucleus.Input
 
         public Microsoft.Xna.Framework.Vector2 GetVirtualThumbstickVector(ThumbStick thumbStick)
         {
-            KeyboardState state = Keyboard.GetState();
+            KeyboardState state = _currentState;
             Vector2 push = new Vector2();
             if (thumbStick == ThumbStick.Left)
             {
@@ -56,12 +54,18 @@ namespace Nucleus.Input
 
         public void Update()
         {
+            Update(Keyboard.GetState());
+        }
+
+        public void Update(KeyboardState state)
+        {
+            _previousState = _currentState;
+            _currentState = state;
         }
 
         public bool IsAnythingPressed()
         {
-            KeyboardState state = Keyboard.GetState();
-            if (state != _previousState) { return true; }
+            if (_currentState != _previousState) { return true; }
             
             return false;
         }
@@ -79,12 +83,13 @@ namespace Nucleus.Input
 
         public bool WasActionReleased(InputAction inputAction)
         {
-            return false;
+            Keys input = MapActionToInput(inputAction);
+            return _previousState.IsKeyDown(input) && _currentState.IsKeyUp(input);
         }
 
         public IEnumerable<InputAction> GetHeldActions()
         {
-            return Enumerable.Empty<InputAction>();
+            return _inputMappings.Where(mapping => _currentState.IsKeyDown(mapping.Value)).Select(mapping => mapping.Key);
         }
 
         private Keys MapActionToInput(InputAction inputAction)

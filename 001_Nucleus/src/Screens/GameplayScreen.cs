@@ -140,7 +140,6 @@ namespace Nucleus.Screens
         /// <param name="obj">The initiating event.</param>
         private void TutorialFinished(IEvent obj)
         {
-            this.Manager.InputManager.PopInputMap();
             this.Manager.ClearScreens();
             this.Manager.AttachScreen(new MenuBackgroundScreen());
             this.Manager.AttachScreen(new MenuScreen(this._highScores));
@@ -165,6 +164,7 @@ namespace Nucleus.Screens
         {
             base.UnloadContent();
             this.Manager.ScreenUnloadedThisFrame = true;
+            this.Manager.InputManager.PopInputMap();
             this._gameWorld.Shutdown();
             this.IsLoaded = false;
         }

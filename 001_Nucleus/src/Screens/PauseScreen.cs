@@ -38,6 +38,7 @@ namespace Nucleus.Screens
 
 		private void Quit()
 		{
+			Manager.InputManager.PopInputMap();
 			Manager.ClearScreens();
 			Manager.AttachScreen(new MenuBackgroundScreen());
 			Manager.AttachScreen(new MenuScreen(_highScores));

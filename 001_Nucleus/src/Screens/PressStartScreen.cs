@@ -44,13 +44,14 @@ namespace Nucleus.Screens
 				for (var p = PlayerIndex.One; p <= PlayerIndex.Four; ++p)
 				{
 					var buttons = GamePad.GetState(p).Buttons;
-					if (buttons.Start == ButtonState.Pressed || buttons.A == ButtonState.Pressed)
+					var keyboard = p == PlayerIndex.One && Keyboard.GetState().IsKeyDown(Keys.Enter);
+					if (keyboard || buttons.Start == ButtonState.Pressed || buttons.A == ButtonState.Pressed)
 					{
 						var gamer = Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[p];
 						if (gamer != null && gamer.IsSignedInToLive)
 						{
 							GameContext.Current.ActivePlayerIndex = p;
-							Manager.InputManager.AttachController(new Input.GamePadAdapter(p, GamePadDeadZone.Circular));
+							Manager.InputManager.AttachController(keyboard ? (Input.IControllerAdapter)new Input.KeyboardControllerAdapter() : new Input.GamePadAdapter(p, GamePadDeadZone.Circular));
 							_transitioningOff = true;
 							_transitionStartTime = GlobalState.Time.TotalGameTime.TotalMilliseconds;
 							break;
@@ -59,7 +60,7 @@ namespace Nucleus.Screens
 						if (Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[p] != null)
 						{
 							GameContext.Current.ActivePlayerIndex = p;
-							Manager.InputManager.AttachController(new Input.GamePadAdapter(p, GamePadDeadZone.Circular));
+							Manager.InputManager.AttachController(keyboard ? (Input.IControllerAdapter)new Input.KeyboardControllerAdapter() : new Input.GamePadAdapter(p, GamePadDeadZone.Circular));
 							_transitioningOff = true;
 							_transitionStartTime = GlobalState.Time.TotalGameTime.TotalMilliseconds;
 							break;
