@@ -46,7 +46,6 @@ namespace Nucleus.Entities
                 Radius = Sprite.Width / 2,
                 Mass = 1f
             };
-            ((ProximityVehicle)SteeringVehicle).Init(PromimityDatabase);
 
             var followTarget = SteeringBehaviourBase<FollowTargetBehaviour>.New();
             followTarget.Target = GameState.Instance.Nucleus;
@@ -105,6 +104,7 @@ namespace Nucleus.Entities
             base.Activate();
             Health = (int)(Health * Scale);
             CollisionsActive = true;
+            ((ProximityVehicle)SteeringVehicle).Init(PromimityDatabase);
             SteeringComponent = GameContext.Current.SteeringManager.CreateAndRegisterComponent(this, SteeringVehicle);
         }
 
@@ -115,6 +115,7 @@ namespace Nucleus.Entities
             {
                 GameContext.Current.SteeringManager.UnregisterComponent(SteeringComponent);
             }
+            ((ProximityVehicle)SteeringVehicle).ReleaseToken();
             Light.Dead = true;
         }
 

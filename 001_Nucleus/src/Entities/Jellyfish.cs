@@ -101,7 +101,7 @@ namespace Nucleus.Entities
             _proximityVehicle.RegenerateOrthonormalBasisUF(new Vector2(0.3f, 0.9f));
             _proximityVehicle.Init(PromimityDatabase);
             
-            _proximityVehicle.AddBehaviour(_flockingBehaviour, _followTargetBehaviour);
+            _proximityVehicle.SetBehaviours(_flockingBehaviour, _followTargetBehaviour, _stayInsideCircleBehaviour);
             SteeringComponent = GameContext.Current.SteeringManager.CreateAndRegisterComponent(this, _proximityVehicle);
 
             CollisionsActive = true;

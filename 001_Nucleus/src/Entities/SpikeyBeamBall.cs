@@ -177,6 +177,7 @@ namespace Nucleus.Entities
             vehicle.Speed = 50;
             vehicle.MaxForce = 50;
             vehicle.Radius = Sprite.Width / 2;
+            SteeringComponent = GameContext.Current.SteeringManager.CreateAndRegisterComponent(this, vehicle);
 
             _currentState.Enter();
             CollisionsActive = true;
