@@ -22,7 +22,8 @@ namespace Nucleus
             {
                 PreferredBackBufferWidth = 1280,
                 PreferredBackBufferHeight = 720,
-                PreferMultiSampling = true,
+                // XNA fell back when no multisampled format existed; MonoGame's GL device fails to start instead.
+                PreferMultiSampling = false,
                 SynchronizeWithVerticalRetrace = true
             };
             IsFixedTimeStep = true;

@@ -193,6 +193,8 @@ namespace PelraFen
             {
                 _contentManagers.Pop().Unload();
             }
+            // Its assets were disposed above too: it must load them anew, not hand out the disposed ones.
+            _contentManagers.Peek().Unload();
 
             if (_spriteBatch != null && !_spriteBatch.IsDisposed)
             {

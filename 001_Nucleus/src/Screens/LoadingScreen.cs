@@ -44,6 +44,9 @@ namespace Nucleus.Screens
 		public override void LoadContent()
 		{
 			PoolManager.ClearPools();
+			GameContext.Current.ParticleSystemManager.Clear();
+			Engine.Instance.UnloadAssets();
+			Engine.Instance.CreateNewContentManager();
 
 			Logger.Info("Loading content for loading screen...");
 			EventManager.Reset();

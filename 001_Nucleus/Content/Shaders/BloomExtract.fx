@@ -1,0 +1,13 @@
+// Placeholder for the bloom extract effect: only the interface the code uses (parameters, samplers, vertex input).
+// Built by the effect stand-in (stubs/effects), which writes pass-through shaders; no shader logic here.
+float BloomThreshold;
+
+sampler TextureSampler : register(s0);
+
+technique BloomExtract
+{
+    pass P0
+    {
+        PixelShader = compile ps_2_0 BloomExtractPixelShader();
+    }
+}
