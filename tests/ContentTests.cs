@@ -26,18 +26,25 @@ namespace Tests
     public static class GraphicsThread
     {
         private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+        private static readonly Thread Thread;
 
         static GraphicsThread()
         {
-            new Thread(() =>
+            Thread = new Thread(() =>
             {
                 foreach (var action in Work.GetConsumingEnumerable())
                     action();
-            }) { IsBackground = true }.Start();
+            }) { IsBackground = true };
+            Thread.Start();
         }
 
         public static void Invoke(Action action)
         {
+            if (Thread.CurrentThread == Thread)
+            {
+                action();
+                return;
+            }
             ExceptionDispatchInfo error = null;
             using (var done = new ManualResetEventSlim())
             {

@@ -25,6 +25,14 @@ namespace Tests
         private static readonly FieldInfo ScreenManagerField =
             typeof(NucleusGame).GetField("_screenManager", BindingFlags.Instance | BindingFlags.NonPublic);
 
+        private static readonly FieldInfo GameWorldField =
+            typeof(GameplayScreen).GetField("_gameWorld", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo ActiveEntitiesField =
+            typeof(GameWorld).GetField("_activeEntities", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static readonly FieldInfo HighScoresField =
+            typeof(NucleusGame).GetField("_highScores", BindingFlags.Instance | BindingFlags.NonPublic);
+
         private static NucleusGame _game;
 
         public static bool Exited { get; private set; }
@@ -35,6 +43,8 @@ namespace Tests
             {
                 if (_game == null)
                 {
+                    // the run's high scores are kept in a folder of their own
+                    Microsoft.Xna.Framework.Storage.StorageDevice.RootFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nucleus-tests-" + Guid.NewGuid().ToString("N"));
                     GraphicsThread.Invoke(() => _game = new NucleusGame());
                     _game.Exiting += (sender, args) => Exited = true;
                 }
@@ -73,15 +83,42 @@ namespace Tests
             Frame();
         }
 
-        public static void Until(Func<bool> done, int seconds = 30)
+        public static void Until(Func<bool> done, int seconds = 30, params Keys[] keys)
         {
             var end = DateTime.Now.AddSeconds(seconds);
             while (!done())
             {
                 if (DateTime.Now > end)
                     throw new TimeoutException("the game did not get there in " + seconds + " s");
-                Frame();
+                Frame(keys);
             }
+        }
+
+        public static Highscores2.IScoreStorage HighScores
+        {
+            get { return (Highscores2.IScoreStorage)HighScoresField.GetValue(Game); }
+        }
+
+        public static GameWorld World
+        {
+            get { return (GameWorld)GameWorldField.GetValue(Screen<GameplayScreen>()); }
+        }
+
+        public static List<T> Entities<T>()
+        {
+            return ((List<PelraFen.Entities.IEntity>)ActiveEntitiesField.GetValue(World)).OfType<T>().ToList();
+        }
+
+        /// <summary>
+        /// From the main menu to the playfield of a new game.
+        /// </summary>
+        public static GameWorld NewGame()
+        {
+            ToMainMenu();
+            Press(Keys.Enter);
+            Until(() => Screen<GameplayScreen>() != null && Screen<GameplayScreen>().IsLoaded, 60);
+            Frame();
+            return World;
         }
 
         /// <summary>
@@ -89,7 +126,12 @@ namespace Tests
         /// </summary>
         public static MenuScreen ToMainMenu()
         {
-            if (Screen<GameplayScreen>() != null)
+            if (Screen<HighScoreScreen>() != null)
+            {
+                Until(() => Screen<HighScoreScreen>().VisibleLastFrame);
+                Press(Keys.BrowserBack);
+            }
+            else if (Screen<GameplayScreen>() != null)
             {
                 Press(Keys.P);
                 Until(() => Screen<PauseScreen>() != null && Screen<PauseScreen>().IsLoaded);

@@ -116,6 +116,7 @@ namespace Nucleus.Screens
 		{
 			base.UnloadContent();
 			EventManager.UnsubscribeAll(this);
+			this._highScores.HighscoresChanged -= this.HighscoresChanged;
 		}
 
 		/// <summary>
