@@ -20,7 +20,7 @@ namespace Tests
     /// </summary>
     public class LaunchFirstQuitLast : ITestCollectionOrderer
     {
-        private static readonly string[] OneGame = { nameof(LaunchTests), nameof(MenuTests), nameof(GameplayTests), nameof(QuitTests) };
+        private static readonly string[] OneGame = { nameof(LaunchTests), nameof(MenuTests), nameof(GameplayTests), nameof(TutorialAndBossTests), nameof(QuitTests) };
 
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {

@@ -86,7 +86,7 @@ namespace Nucleus.Entities.Tutorial
             base.Draw();
 
             var blackMaterial = StandardMaterials.BlackMaterial;
-            Engine.Instance.AddFullScreenQuad(ref blackMaterial);
+            Engine.Instance.AddFullScreenQuad(ref blackMaterial, _fullscreenFadeColor.Value);
         }
 
         private static void SpawnEntity(IEntity entity)

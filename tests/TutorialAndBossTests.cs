@@ -1,0 +1,131 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Nucleus;
+using Nucleus.Entities;
+using Nucleus.Entities.Tutorial;
+using Nucleus.Events;
+using Nucleus.Screens;
+using PelraFen;
+using PelraFen.Collision;
+using PelraFen.Events;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Each test plays on the graphics thread, as GameplayTests do.
+    /// </summary>
+    public class TutorialAndBossTests
+    {
+        private static void Shoot(ICollidable target)
+        {
+            target.HandleCollision(new CollisionInfo
+            {
+                Collidable = new BoundingCollidable(CollisionFilters.ProjectileCategory, 1000)
+            });
+        }
+
+        private class BoundingCollidable : ICollidable
+        {
+            public BoundingCollidable(ushort category, int damage)
+            {
+                CollisionFilter = new CollisionFilter { Category = category };
+                ContactDamage = damage;
+                CausesDamageOnImpact = true;
+            }
+
+            public bool CollisionsActive { get; set; }
+            public BoundingCircle CollisionCircle { get; set; }
+            public ProxyNode ProxyNode { get; set; }
+            public CollisionFilter CollisionFilter { get; set; }
+            public bool CausesDamageOnImpact { get; set; }
+            public int ContactDamage { get; set; }
+            public void HandleCollision(CollisionInfo collisionInfo) { }
+        }
+
+        [Fact]
+        public void TheTutorialsMarkersAreCollectedInTurnAndItsEndReturnsToTheMenu()
+        {
+            GraphicsThread.Invoke(() =>
+            {
+                var scores = Play.HighScores.QueryHighscores(null, null, null, null, 10).Length;
+                Play.ToMainMenu();
+                Play.Press(Keys.Down);
+                Play.Press(Keys.Enter);
+                Play.Until(() => Play.Screen<GameplayScreen>() != null && Play.Screen<GameplayScreen>().IsLoaded, 60);
+                var finished = false;
+                EventManager.Subscribe<TutorialFinishedEvent>(e => finished = true);
+                var ship = GameState.Instance.PlayerInfo;
+
+                Play.Until(() => Play.Entities<QuestionMark>().Count == 6);
+                var five = Play.Entities<QuestionMark>().Where(q => !q.Collected).ToList();
+                Assert.Equal(5, five.Count);
+                foreach (var mark in five)
+                {
+                    ship.Position = mark.Position;
+                    Play.Until(() => mark.Collected);
+                }
+
+                Play.Until(() => Play.Entities<QuestionMark>().Count == 7);
+                ship.HandleCollision(new CollisionInfo { Collidable = new BoundingCollidable(CollisionFilters.BacteriaCategory, 500) });
+                Assert.False(ship.IsDead);
+
+                ship.Position = Play.Entities<QuestionMark>().Single(q => !q.Collected).Position;
+                Play.Until(() => Play.Screen<MenuScreen>() != null, 20);
+                Assert.True(finished);
+                Assert.Equal(scores, Play.HighScores.QueryHighscores(null, null, null, null, 10).Length);
+            });
+        }
+
+        [Fact]
+        public void TheBossNodesGoBerserkWhenOneDiesAndTheLastCompletesTheGame()
+        {
+            GraphicsThread.Invoke(() =>
+            {
+                Play.NewGame();
+                for (var wave = 1; wave < 14; wave++)
+                    EventManager.RaiseEvent(EventBase<WaveDestroyedEvent>.New());
+                Play.Until(() => Play.Entities<CaptureBossNode>().Count(n => n.IsActive) == 3, 30);
+                var nodes = Play.Entities<CaptureBossNode>();
+                var state = typeof(CaptureBossNode).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                var completed = false;
+                EventManager.Subscribe<GameCompletedEvent>(e => completed = true);
+
+                Shoot(nodes[0]);
+                Assert.Equal("SpinningUp", state.GetValue(nodes[1]).ToString());
+                Assert.Equal("SpinningUp", state.GetValue(nodes[2]).ToString());
+                Shoot(nodes[1]);
+                Assert.False(completed);
+                Shoot(nodes[2]);
+                Assert.True(completed);
+
+                Play.Until(() => Play.Screen<HighScoreScreen>() != null && Play.Screen<HighScoreScreen>().IsLoaded);
+                Assert.NotNull(Play.Screen<GameCompletedScreen>());
+                Assert.Contains(Play.HighScores.QueryHighscores(null, null, null, null, 10), h => h.Statistic == 14);
+            });
+        }
+
+        [Fact]
+        public void FiveNewGamesInARunKeepTheEnginesTablesFromGrowing()
+        {
+            GraphicsThread.Invoke(() =>
+            {
+                var resources = typeof(Engine).GetField("_engineResources", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                var effects = 0;
+                for (var game = 0; game < 5; game++)
+                {
+                    Play.NewGame();
+                    for (var i = 0; i < 30; i++)
+                        Play.Frame(Keys.Right);
+                    var table = resources.GetValue(Engine.Instance);
+                    var count = (int)table.GetType().GetField("EffectCount").GetValue(table);
+                    if (game == 1)
+                        effects = count;
+                    if (game > 1)
+                        Assert.InRange(count, 0, effects + 10);
+                }
+            });
+        }
+    }
+}
