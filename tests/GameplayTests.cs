@@ -49,6 +49,16 @@ namespace Tests
             return entity;
         }
 
+        /// <summary>
+        /// Takes the wave's bacteria out of play, so that none drains the nucleus or hits the ship during a measure.
+        /// </summary>
+        private static void ClearBacteria()
+        {
+            foreach (var bacteria in Play.Entities<IBacteria>())
+                bacteria.Killed();
+            Play.Frame();
+        }
+
         private static void Hold(int frames, params Keys[] keys)
         {
             for (var i = 0; i < frames; i++)
@@ -103,9 +113,7 @@ namespace Tests
                 Assert.Single(Play.Entities<WaveIntroText>());
                 Play.Until(() => Play.Entities<BloodCell>().Count == 50);
 
-                foreach (var bacteria in Play.Entities<IBacteria>().ToList())
-                    bacteria.Killed();
-                Play.Frame();
+                ClearBacteria();
 
                 Assert.Equal(2, Play.Entities<WaveIntroText>().Count);
             });
@@ -155,6 +163,8 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
+                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                ClearBacteria();
                 var nucleus = GameState.Instance.Nucleus;
 
                 var before = nucleus.Health;
@@ -179,6 +189,8 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
+                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                ClearBacteria();
                 Play.Press(Keys.M);
                 Assert.Equal(2, GameState.Instance.MineCount);
                 var mine = Play.Entities<Mine>().Single();
@@ -230,9 +242,14 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
+                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var bolt = new Bolt { CollisionFilter = new CollisionFilter { Category = CollisionFilters.BacteriaCategory } };
 
+                // invulnerable at first
+                ship.HandleCollision(new CollisionInfo { Collidable = bolt });
+                Assert.False(ship.IsDead);
                 Play.Until(() => { ship.HandleCollision(new CollisionInfo { Collidable = bolt }); return ship.IsDead; }, 10);
                 Assert.Equal(2, GameState.Instance.Lives);
 
