@@ -23,7 +23,7 @@ namespace Tests
         /// <summary>
         /// What a laser bolt is to what it hits.
         /// </summary>
-        private class Bolt : ICollidable
+        internal class Bolt : ICollidable
         {
             public bool CollisionsActive { get; set; }
             public BoundingCircle CollisionCircle { get; set; }
@@ -34,7 +34,7 @@ namespace Tests
             public void HandleCollision(CollisionInfo collisionInfo) { }
         }
 
-        private static void Shoot(ICollidable bacteria)
+        internal static void Shoot(ICollidable bacteria)
         {
             bacteria.HandleCollision(new CollisionInfo { Collidable = new Bolt() });
         }
@@ -145,6 +145,8 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
+                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var cell = Spawn<BloodCell>(ship.Position + new Vector2(0, 300));
                 Play.Until(() => cell.IsActive);
@@ -163,23 +165,33 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
-                ClearBacteria();
                 var nucleus = GameState.Instance.Nucleus;
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                var beams = typeof(Nucleus.Entities.Nucleus).GetField("_firingBeams", flags);
+                var fireRate = typeof(Nucleus.Weapons.Weapon).GetField("FiringSpeedBoost", flags);
+                var topSpeed = typeof(Ship).GetField("_maxSpeedMultiplier", flags);
+                var laser = typeof(GameWorld).GetField("_weapon", flags).GetValue(Play.World);
 
                 var before = nucleus.Health;
-                Hold(10, Keys.F);
-                Assert.True(nucleus.NumBeamsActive > 0 || nucleus.Health < before);
-                Assert.True(nucleus.Health < before);
-                var afterBeams = nucleus.Health;
-                Hold(10);
-                Assert.Equal(afterBeams, nucleus.Health);
+                for (var i = 0; i < 10; i++)
+                    Play.Frame(Keys.F);
+                Assert.True((bool)beams.GetValue(nucleus));
+                Assert.True(nucleus.Health <= before - 0.5f);
+                Play.Frame();
+                Assert.False((bool)beams.GetValue(nucleus));
 
-                Hold(10, Keys.C, Keys.Right);
-                Assert.True(nucleus.Health < afterBeams);
-                var afterBoost = nucleus.Health;
-                Hold(10, Keys.Right);
-                Assert.Equal(afterBoost, nucleus.Health);
+                before = nucleus.Health;
+                for (var i = 0; i < 10; i++)
+                    Play.Frame(Keys.C, Keys.Right);
+                Assert.Equal(1.4f, fireRate.GetValue(laser));
+                Assert.True(nucleus.Health < before);
+                Play.Frame(Keys.Right);
+                Assert.Equal(1f, fireRate.GetValue(laser));
+
+                Play.Frame(Keys.B);
+                Assert.Equal(2f, topSpeed.GetValue(GameState.Instance.PlayerInfo));
+                Play.Frame();
+                Assert.Equal(1f, topSpeed.GetValue(GameState.Instance.PlayerInfo));
             });
         }
 

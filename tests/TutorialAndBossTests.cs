@@ -18,32 +18,6 @@ namespace Tests
     /// </summary>
     public class TutorialAndBossTests
     {
-        private static void Shoot(ICollidable target)
-        {
-            target.HandleCollision(new CollisionInfo
-            {
-                Collidable = new BoundingCollidable(CollisionFilters.ProjectileCategory, 1000)
-            });
-        }
-
-        private class BoundingCollidable : ICollidable
-        {
-            public BoundingCollidable(ushort category, int damage)
-            {
-                CollisionFilter = new CollisionFilter { Category = category };
-                ContactDamage = damage;
-                CausesDamageOnImpact = true;
-            }
-
-            public bool CollisionsActive { get; set; }
-            public BoundingCircle CollisionCircle { get; set; }
-            public ProxyNode ProxyNode { get; set; }
-            public CollisionFilter CollisionFilter { get; set; }
-            public bool CausesDamageOnImpact { get; set; }
-            public int ContactDamage { get; set; }
-            public void HandleCollision(CollisionInfo collisionInfo) { }
-        }
-
         [Fact]
         public void TheTutorialsMarkersAreCollectedInTurnAndItsEndReturnsToTheMenu()
         {
@@ -68,7 +42,7 @@ namespace Tests
                 }
 
                 Play.Until(() => Play.Entities<QuestionMark>().Count == 7);
-                ship.HandleCollision(new CollisionInfo { Collidable = new BoundingCollidable(CollisionFilters.BacteriaCategory, 500) });
+                ship.HandleCollision(new CollisionInfo { Collidable = new GameplayTests.Bolt { CollisionFilter = new CollisionFilter { Category = CollisionFilters.BacteriaCategory } } });
                 Assert.False(ship.IsDead);
 
                 ship.Position = Play.Entities<QuestionMark>().Single(q => !q.Collected).Position;
@@ -92,12 +66,12 @@ namespace Tests
                 var completed = false;
                 EventManager.Subscribe<GameCompletedEvent>(e => completed = true);
 
-                Shoot(nodes[0]);
+                GameplayTests.Shoot(nodes[0]);
                 Assert.Equal("SpinningUp", state.GetValue(nodes[1]).ToString());
                 Assert.Equal("SpinningUp", state.GetValue(nodes[2]).ToString());
-                Shoot(nodes[1]);
+                GameplayTests.Shoot(nodes[1]);
                 Assert.False(completed);
-                Shoot(nodes[2]);
+                GameplayTests.Shoot(nodes[2]);
                 Assert.True(completed);
 
                 Play.Until(() => Play.Screen<HighScoreScreen>() != null && Play.Screen<HighScoreScreen>().IsLoaded);
