@@ -52,7 +52,7 @@ namespace Tests
         /// <summary>
         /// Takes the wave's bacteria out of play, so that none drains the nucleus or hits the ship during a measure.
         /// </summary>
-        private static void ClearBacteria()
+        internal static void ClearBacteria()
         {
             foreach (var bacteria in Play.Entities<IBacteria>())
                 bacteria.Killed();
@@ -89,6 +89,8 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
+                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var cell = Spawn<BloodCell>(ship.Position + new Vector2(250, 0));
                 Play.Until(() => cell.IsActive);
@@ -152,10 +154,20 @@ namespace Tests
                 Play.Until(() => cell.IsActive);
                 Shoot(cell);
                 var energy = Play.Entities<Energy>().Single();
-                var before = GameState.Instance.Nucleus.Health;
+                var nucleus = GameState.Instance.Nucleus;
 
                 ship.Position = energy.Position;
-                Play.Until(() => GameState.Instance.Nucleus.Health > before, 20);
+                Play.Until(() => energy.Collected);
+                // an unclaimed ring goes after 15 s: this one reaches the nucleus well before, and adds to its energy
+                var last = nucleus.Health;
+                Play.Until(() =>
+                {
+                    if (energy.Dead)
+                        return true;
+                    last = nucleus.Health;
+                    return false;
+                }, 10);
+                Assert.True(nucleus.Health > last);
             });
         }
 

@@ -58,7 +58,9 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                for (var wave = 1; wave < 14; wave++)
+                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                GameplayTests.ClearBacteria();
+                for (var wave = 2; wave < 14; wave++)
                     EventManager.RaiseEvent(EventBase<WaveDestroyedEvent>.New());
                 Play.Until(() => Play.Entities<CaptureBossNode>().Count(n => n.IsActive) == 3, 30);
                 var nodes = Play.Entities<CaptureBossNode>();
