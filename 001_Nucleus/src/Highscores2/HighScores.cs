@@ -65,7 +65,7 @@ namespace Highscores2
             if (!_highscores.Add(data))
                 return;
 
-            Keep(Sorted().Take(_topN));
+            KeepTopN();
             if (_highscores.Member(data) && NewHighscoreFound != null)
             {
                 NewHighscoreFound(this, new HighscoreEventArgs
@@ -93,7 +93,7 @@ namespace Highscores2
         public void KeepTopNHighScores(int topn)
         {
             _topN = topn;
-            Keep(Sorted().Take(_topN));
+            KeepTopN();
             OnHighscoresChanged();
         }
 
@@ -130,6 +130,11 @@ namespace Highscores2
         private IEnumerable<Highscore> Sorted()
         {
             return _highscores.OrderBy(h => h, Comparer).ThenBy(h => h.Date);
+        }
+
+        private void KeepTopN()
+        {
+            Keep(Sorted().Take(_topN));
         }
 
         private void Keep(IEnumerable<Highscore> highscores)
@@ -190,7 +195,7 @@ namespace Highscores2
                     for (var count = reader.ReadInt32(); count > 0; count--)
                         _highscores.Add(Highscore.Load(reader));
                 }
-                Keep(Sorted().Take(_topN));
+                KeepTopN();
             }
 
             HasLoaded = true;
