@@ -89,7 +89,7 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                Play.UntilWaveSpawned();
                 ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var cell = Spawn<BloodCell>(ship.Position + new Vector2(250, 0));
@@ -113,7 +113,7 @@ namespace Tests
             {
                 var world = Play.NewGame();
                 Assert.Single(Play.Entities<WaveIntroText>());
-                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                Play.UntilWaveSpawned();
 
                 ClearBacteria();
 
@@ -147,7 +147,7 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                Play.UntilWaveSpawned();
                 ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var cell = Spawn<BloodCell>(ship.Position + new Vector2(0, 300));
@@ -213,7 +213,7 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                Play.UntilWaveSpawned();
                 ClearBacteria();
                 Play.Press(Keys.M);
                 Assert.Equal(2, GameState.Instance.MineCount);
@@ -266,7 +266,7 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                Play.UntilWaveSpawned();
                 ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var bolt = new Bolt { CollisionFilter = new CollisionFilter { Category = CollisionFilters.BacteriaCategory } };

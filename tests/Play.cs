@@ -30,6 +30,9 @@ namespace Tests
         private static readonly FieldInfo ActiveEntitiesField =
             typeof(GameWorld).GetField("_activeEntities", BindingFlags.Instance | BindingFlags.NonPublic);
 
+        private static readonly FieldInfo LevelField =
+            typeof(GameWorld).GetField("_level", BindingFlags.Instance | BindingFlags.NonPublic);
+
         private static readonly FieldInfo HighScoresField =
             typeof(NucleusGame).GetField("_highScores", BindingFlags.Instance | BindingFlags.NonPublic);
 
@@ -92,6 +95,15 @@ namespace Tests
                     throw new TimeoutException("the game did not get there in " + seconds + " s");
                 Frame(keys);
             }
+        }
+
+        /// <summary>
+        /// Until the current wave has put all its bacteria into play, however many have died since.
+        /// </summary>
+        public static void UntilWaveSpawned()
+        {
+            Until(() => ((Nucleus.Levels.Level)LevelField.GetValue(World)).HasCurrentWaveFinishedSpawning());
+            Frame();
         }
 
         public static Highscores2.IScoreStorage HighScores

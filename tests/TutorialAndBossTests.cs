@@ -58,7 +58,7 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.Until(() => Play.Entities<BloodCell>().Count == 50);
+                Play.UntilWaveSpawned();
                 GameplayTests.ClearBacteria();
                 for (var wave = 2; wave < 14; wave++)
                     EventManager.RaiseEvent(EventBase<WaveDestroyedEvent>.New());
@@ -88,7 +88,8 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 var resources = typeof(Engine).GetField("_engineResources", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                var effects = 0;
+                var processes = typeof(PelraFen.Processes.ProcessManager).GetField("_processes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+                int effects = 0, running = 0;
                 for (var game = 0; game < 5; game++)
                 {
                     Play.NewGame();
@@ -96,10 +97,14 @@ namespace Tests
                         Play.Frame(Keys.Right);
                     var table = resources.GetValue(Engine.Instance);
                     var count = (int)table.GetType().GetField("EffectCount").GetValue(table);
+                    var attached = ((System.Collections.IList)processes.GetValue(null)).Count;
                     if (game == 1)
-                        effects = count;
+                        (effects, running) = (count, attached);
                     if (game > 1)
+                    {
                         Assert.InRange(count, 0, effects + 10);
+                        Assert.InRange(attached, 0, running + 8);
+                    }
                 }
             });
         }

@@ -370,6 +370,7 @@ namespace Nucleus
         public void Shutdown()
         {
             EventManager.UnsubscribeAll(this);
+            _weapon.Deactivate();
 
             GameContext.Current.SteeringManager.Shutdown();
             GameContext.Current.SteeringManager.Dispose();

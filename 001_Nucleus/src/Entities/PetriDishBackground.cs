@@ -31,13 +31,13 @@ namespace Nucleus.Entities
                 _fluidParticleSystems[i] = Engine.Instance.LoadContent<ParticleSystem>("particles/petriDishFluidParticles_Layer" + i);
                 _fluidParticleSystems[i].GetEmitter("Emitter").EmitterShape.Position = new Vector2(2000, 2000);
             }
-
-            ProcessManager.Attach(Repeat.Create(TriggerFluidParticles, 100));
         }
 
         public override void Spawn()
         {
             base.Spawn();
+            Processes.Add(Repeat.Create(TriggerFluidParticles, 100));
+            Processes.ForEach(ProcessManager.Attach);
             Dead = false;
         }
 

@@ -30,14 +30,14 @@ namespace Nucleus.Entities
 
             _foregroundParticles = Engine.Instance.LoadContent<ParticleSystem>("particles/petriDishForegroundParticles");
             _foregroundParticles.GetEmitter("Basic Emitter").EmitterShape.Position = GameState.Instance.World.WorldCenter;
-
-            ProcessManager.Attach(Repeat.Create(TriggerDustMoteParticles, 500));
-            ProcessManager.Attach(Repeat.Create(TriggerForegroundParticles, 1000));
         }
 
         public override void Spawn()
         {
             base.Spawn();
+            Processes.Add(Repeat.Create(TriggerDustMoteParticles, 500));
+            Processes.Add(Repeat.Create(TriggerForegroundParticles, 1000));
+            Processes.ForEach(ProcessManager.Attach);
 
             GameState.Instance.RenderLayers.EntityLayer.Add(this);
             Dead = false;

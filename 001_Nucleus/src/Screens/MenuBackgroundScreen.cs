@@ -13,6 +13,12 @@ namespace Nucleus.Screens
             IsLoaded = true;
         }
 
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            _menuWorld.Shutdown();
+        }
+
         public override void Update()
         {
             _menuWorld.Update();

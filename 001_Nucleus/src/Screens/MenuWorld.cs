@@ -44,6 +44,7 @@ namespace Nucleus.Screens
             _bloomEffect = new BloomEffect();
 
             _petriDishBackground = new PetriDishBackground();
+            _petriDishBackground.Spawn();
             _nucleus = new Entities.Nucleus();
 
             AddLights();
@@ -99,6 +100,11 @@ namespace Nucleus.Screens
             _largeAmbientLight.DrawLightShaftsEffect = true;
 
             _largeAmbientLight.Spawn();
+        }
+
+        public void Shutdown()
+        {
+            _petriDishBackground.Deactivate();
         }
 
         public void Update()

@@ -18,6 +18,7 @@ namespace Nucleus.Weapons
         private readonly Sprite _sprite;
         private readonly PelraFen.Particles.ParticleSystem _ps;
         private readonly SoundEffect _soundEffect;
+        private readonly Repeat _particleTrailsProcess;
 
         public LaserWeapon(GameWorld gameWorld) : base(gameWorld)
         {
@@ -27,12 +28,19 @@ namespace Nucleus.Weapons
             _soundEffect = Engine.Instance.LoadContent<SoundEffect>("sounds/laser");
             _ps = Engine.Instance.LoadContent<PelraFen.Particles.ParticleSystem>("Particles/LaserProjectileTrail");
 
-            ProcessManager.Attach(Repeat.Create(UpdateParticleTrails, 16));
+            _particleTrailsProcess = Repeat.Create(UpdateParticleTrails, 16);
+            ProcessManager.Attach(_particleTrailsProcess);
 
             EventManager.Subscribe<WeaponBoostEvent>(BoostWeaponFireRate);
             EventManager.Subscribe<WeaponBoostDeactivatedEvent>(RestoreWeaponFireRate);
             EventManager.Subscribe<WeaponUpgradePickedUpEvent>(WeaponUpgradePickedUp);
             EventManager.Subscribe<ShipDestroyedEvent>(ResetWeaponPowerUpLevel);
+        }
+
+        public override void Deactivate()
+        {
+            base.Deactivate();
+            _particleTrailsProcess.Cancel();
         }
 
         private void ResetWeaponPowerUpLevel(IEvent obj)

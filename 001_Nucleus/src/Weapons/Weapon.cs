@@ -55,7 +55,7 @@ namespace Nucleus.Weapons
         /// Stop the weapon and
         /// unsubscribe from firing events
         /// </summary>
-        public void Deactivate()
+        public virtual void Deactivate()
         {
             EventManager.Unsubscribe<ShipFiringEvent>(FireWeapon);
         }
