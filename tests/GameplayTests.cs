@@ -50,10 +50,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// Takes the wave's bacteria out of play, so that none drains the nucleus or hits the ship during a measure.
+        /// Once the wave has spawned them all, takes its bacteria out of play, so that none drains the nucleus or hits the ship during a measure.
         /// </summary>
         internal static void ClearBacteria()
         {
+            Play.UntilWaveSpawned();
             foreach (var bacteria in Play.Entities<IBacteria>())
                 bacteria.Killed();
             Play.Frame();
@@ -89,7 +90,6 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.UntilWaveSpawned();
                 ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var cell = Spawn<BloodCell>(ship.Position + new Vector2(250, 0));
@@ -113,8 +113,6 @@ namespace Tests
             {
                 var world = Play.NewGame();
                 Assert.Single(Play.Entities<WaveIntroText>());
-                Play.UntilWaveSpawned();
-
                 ClearBacteria();
 
                 Assert.Equal(2, Play.Entities<WaveIntroText>().Count);
@@ -147,7 +145,6 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.UntilWaveSpawned();
                 ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var cell = Spawn<BloodCell>(ship.Position + new Vector2(0, 300));
@@ -213,7 +210,6 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.UntilWaveSpawned();
                 ClearBacteria();
                 Play.Press(Keys.M);
                 Assert.Equal(2, GameState.Instance.MineCount);
@@ -266,7 +262,6 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.UntilWaveSpawned();
                 ClearBacteria();
                 var ship = GameState.Instance.PlayerInfo;
                 var bolt = new Bolt { CollisionFilter = new CollisionFilter { Category = CollisionFilters.BacteriaCategory } };

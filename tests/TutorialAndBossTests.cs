@@ -58,7 +58,6 @@ namespace Tests
             GraphicsThread.Invoke(() =>
             {
                 Play.NewGame();
-                Play.UntilWaveSpawned();
                 GameplayTests.ClearBacteria();
                 for (var wave = 2; wave < 14; wave++)
                     EventManager.RaiseEvent(EventBase<WaveDestroyedEvent>.New());
