@@ -18,6 +18,17 @@ namespace Tests
     /// </summary>
     public class TutorialAndBossTests
     {
+        /// <summary>
+        /// A new game with its first wave cleared and each wave after it ended until the given one begins.
+        /// </summary>
+        private static void NewGameAtWave(int wave)
+        {
+            Play.NewGame();
+            GameplayTests.ClearBacteria();
+            for (var ended = 2; ended < wave; ended++)
+                EventManager.RaiseEvent(EventBase<WaveDestroyedEvent>.New());
+        }
+
         [Fact]
         public void TheTutorialsMarkersAreCollectedInTurnAndItsEndReturnsToTheMenu()
         {
@@ -57,10 +68,7 @@ namespace Tests
         {
             GraphicsThread.Invoke(() =>
             {
-                Play.NewGame();
-                GameplayTests.ClearBacteria();
-                for (var wave = 2; wave < 14; wave++)
-                    EventManager.RaiseEvent(EventBase<WaveDestroyedEvent>.New());
+                NewGameAtWave(14);
                 Play.Until(() => Play.Entities<CaptureBossNode>().Count(n => n.IsActive) == 3, 30);
                 var nodes = Play.Entities<CaptureBossNode>();
                 var state = typeof(CaptureBossNode).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -78,6 +86,25 @@ namespace Tests
                 Play.Until(() => Play.Screen<HighScoreScreen>() != null && Play.Screen<HighScoreScreen>().IsLoaded);
                 Assert.NotNull(Play.Screen<GameCompletedScreen>());
                 Assert.Contains(Play.HighScores.QueryHighscores(null, null, null, null, 10), h => h.Statistic == 14);
+            });
+        }
+
+        [Fact]
+        public void WaveEightsBlobColonyGrowsForTwoMinutesOfPlay()
+        {
+            GraphicsThread.Invoke(() =>
+            {
+                NewGameAtWave(8);
+                var end = GlobalState.Time.TotalGameTime.TotalMinutes + 2;
+
+                // the jellyfish of the wave are killed and the lives kept, so only the blobs are left to grow
+                Play.Until(() =>
+                {
+                    Play.Entities<Jellyfish>().ForEach(j => j.Killed());
+                    GameState.Instance.Lives = 3;
+                    return GlobalState.Time.TotalGameTime.TotalMinutes > end;
+                }, 150);
+                Assert.True(Play.Entities<TheBlob>().Count > 30);
             });
         }
 

@@ -165,7 +165,7 @@ namespace PelraFen
 
         public Sprite Clone()
         {
-            return Clone(true);
+            return Clone(false);
         }
 
         public Sprite Clone(bool cloneMaterial)

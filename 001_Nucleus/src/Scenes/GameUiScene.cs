@@ -59,7 +59,7 @@ namespace Nucleus.Scenes
             _nucleusHealthOnPreviousFrame = GameState.Instance.Nucleus.Health;
             _shipSprite = Engine.Instance.LoadContent<Sprite>("sprites/hudship").Clone();
             _mineSprite = Engine.Instance.LoadContent<Sprite>("sprites/hudmine").Clone();
-            _mineSprite2 = Engine.Instance.LoadContent<Sprite>("sprites/hudmine").Clone();
+            _mineSprite2 = Engine.Instance.LoadContent<Sprite>("sprites/hudmine").Clone(true);
             _mineSprite2.Material.BlendStateHandle = AdditiveBlendStateHandle;
 
             int screenMarginHeight = (Engine.Instance.GetScreenHeight() - Engine.Instance.GetSafeScreenHeight()) / 2;
