@@ -123,7 +123,7 @@ namespace Tests
                         Play.Frame(Keys.Right);
                     var table = resources.GetValue(Engine.Instance);
                     var count = (int)table.GetType().GetField("EffectCount").GetValue(table);
-                    var attached = ((System.Collections.IList)processes.GetValue(null)).Count;
+                    var attached = ((System.Collections.IList)processes.GetValue(null)).OfType<Nucleus.Processes.Repeat>().Count();
                     if (game == 1)
                         (effects, running) = (count, attached);
                     if (game > 1)

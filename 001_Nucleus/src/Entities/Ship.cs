@@ -163,6 +163,7 @@ namespace Nucleus.Entities
         public override void Deactivate()
         {
             base.Deactivate();
+            _flashProcess.Cancel();
             GameState.Instance.RenderLayers.EntityLayer.Remove(this);
         }
 
