@@ -244,6 +244,9 @@ namespace Tests
                 var weapon = Spawn<WeaponPowerUp>(ship.Position);
                 weapon.HandleCollision(new CollisionInfo { Collidable = ship });
                 Assert.Equal(3, bullets.GetValue(laser));
+                // the three shots spread evenly round the aim
+                ((Nucleus.Weapons.Weapon)laser).Fire(GlobalState.Time, ship.Position, Vector2.UnitX);
+                Assert.Equal(0, Play.Entities<Projectile>().Sum(p => System.Math.Atan2(p.Direction.Y, p.Direction.X)), 3);
 
                 GameState.Instance.Lives = 9;
                 var life = Spawn<ExtraLifePowerUp>(ship.Position);

@@ -74,6 +74,9 @@ namespace Tests
                 var state = typeof(CaptureBossNode).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                 var completed = false;
                 EventManager.Subscribe<GameCompletedEvent>(e => completed = true);
+                // the nodes stand at the corners of an even triangle round the dish's centre
+                for (var i = 0; i < 3; i++)
+                    Assert.Equal(1500 * System.Math.Sqrt(3), Vector2.Distance(nodes[i].Position, nodes[(i + 1) % 3].Position), 0);
 
                 GameplayTests.Shoot(nodes[0]);
                 Assert.Equal("SpinningUp", state.GetValue(nodes[1]).ToString());

@@ -31,7 +31,7 @@ namespace Nucleus
 			{
 				_currentAngle += MathHelper.TwoPi;
 			}
-			Matrix rotMat = Matrix.CreateRotationZ(_currentAngle);
+			Matrix rotMat = Matrix.CreateRotationZ((float)diff);
 			Vector2 dir = _pro.Direction;
 			Vector2.Transform(ref dir, ref rotMat, out dir);
 			_pro.Direction = dir;

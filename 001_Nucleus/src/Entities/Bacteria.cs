@@ -295,7 +295,7 @@ namespace Nucleus.Entities
 		{
 			var shockWave = ShockWave.New();
 			shockWave.Duration = duration;
-			shockWave.Position = Position - (Position/2);
+			shockWave.Position = Position;
 
 			var e = EventBase<SpawnEntityEvent>.New();
 			e.Entity = shockWave;

@@ -47,8 +47,8 @@ namespace Nucleus.Entities
             for (var i = 0; i < 3; i++)
             {
                 _triangleCorners[i] = new Vector2(
-                    (float)Math.Cos(i * (MathHelper.PiOver4 * 3) + MathHelper.PiOver2),
-                    (float)Math.Sin(i * (MathHelper.PiOver4 * 3) + MathHelper.PiOver2));
+                    (float)Math.Cos(i * (MathHelper.TwoPi / 3) + MathHelper.PiOver2),
+                    (float)Math.Sin(i * (MathHelper.TwoPi / 3) + MathHelper.PiOver2));
             }
 
             Collidable = false;

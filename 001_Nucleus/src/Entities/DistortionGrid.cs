@@ -25,18 +25,18 @@ namespace Nucleus.Entities
                 _previousHeightMap[i] = new byte[GridSize];
             }
 
-            Engine.Instance.CreateVertexBuffer(BufferType.Dynamic, VertexPositionNormal.VertexDeclaration, 10000,
+            Engine.Instance.CreateVertexBuffer(BufferType.Dynamic, VertexPositionNormal.VertexDeclaration, (GridSize + 1)*(GridSize + 1),
                                                BufferUsage.WriteOnly);
             var indexBuffer = Engine.Instance.CreateIndexBuffer(BufferType.Static, typeof (short), 60000,
                                                                 BufferUsage.WriteOnly);
 
-            _vertices = new VertexPositionNormal[10000];
+            _vertices = new VertexPositionNormal[(GridSize + 1)*(GridSize + 1)];
 
-            for (var x = 0; x < Width + 1; x++)
+            for (var x = 0; x < GridSize + 1; x++)
             {
-                for (var y = 0; y < Height + 1; y++)
+                for (var y = 0; y < GridSize + 1; y++)
                 {
-                    var vertexIndex = y*(Width + 1) + x;
+                    var vertexIndex = y*(GridSize + 1) + x;
                     _vertices[vertexIndex] = new VertexPositionNormal {Normal = new Microsoft.Xna.Framework.Vector2()};
                 }
             }
@@ -53,10 +53,10 @@ namespace Nucleus.Entities
             {
                 for (int y = 0; y < GridSize; y++)
                 {
-                    var indexTopLeft = y*(Width + 1) + x;
-                    var indexTopRight = y*(Width + 1) + x + 1;
-                    var indexBottomLeft = (y + 1)*(Width + 1) + x;
-                    var indexBottomRight = (y + 1)*(Width + 1) + x + 1;
+                    var indexTopLeft = y*(GridSize + 1) + x;
+                    var indexTopRight = y*(GridSize + 1) + x + 1;
+                    var indexBottomLeft = (y + 1)*(GridSize + 1) + x;
+                    var indexBottomRight = (y + 1)*(GridSize + 1) + x + 1;
 
                     indices[indexFaceCounter] = (short) indexTopLeft;
                     indices[indexFaceCounter + 1] = (short) indexTopRight;

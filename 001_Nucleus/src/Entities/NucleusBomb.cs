@@ -74,7 +74,7 @@ namespace Nucleus.Entities
 
             var waterEmitter = (CircleAreaEmitterShape)_waterParticles.GetEmitter("Water").EmitterShape;
             waterEmitter.Radius -= 3.4f;
-            if (waterEmitter.Radius <= 0)
+            if (waterEmitter.Radius <= 0 && waterEmitter.Radius + 3.4f > 0)
             {
                 GameContext.Current.ParticleSystemManager.Remove(_waterParticles);
                 var intialScale = InitialSize / _originalSpriteWidth;

@@ -64,6 +64,7 @@ namespace Nucleus.Entities
 			for (int y = 0; y < 12; y += 2)
 			{
 				_vertexData[y] = new Textured2DVertex {Position = new Vector2(0, y / 2 * height), TexCoord = new Vector2(0, y / 10.0f)};
+				_vertexData[y + 1] = new Textured2DVertex {TexCoord = new Vector2(1, y / 10.0f)};
 			}
 
 			_mesh.Vertices = new Textured2DVertex[_vertexData.Length];
@@ -157,6 +158,8 @@ namespace Nucleus.Entities
 		{
 			base.SetPosition(position);
 			CollisionCircle.Position = position;
+			for (int i = 0; i < NumSpinePoints; ++i)
+				_spinePoints[i].Position = position;
 			_flagella[0].SetHeadPosition(position, -Direction);
 			_flagella[1].SetHeadPosition(position, -Direction);
 			_flagella[2].SetHeadPosition(position, -Direction);

@@ -252,12 +252,13 @@ namespace Nucleus.Entities
 
         private void MoveShip(IEvent obj)
         {
+            if (!_inputEnabled) return;
             var ev = (MoveShipEvent)obj;
             _previousDirection = Direction;
 
             var direction = ev.Direction;
             Direction += direction / 2.0f;
-            Velocity += Acceleration * ev.InputLength;
+            Velocity += Acceleration * _accelerationMultiplier * ev.InputLength;
         }
 
         private Vector2 GetTransformedPositions(Vector2 localPosition)

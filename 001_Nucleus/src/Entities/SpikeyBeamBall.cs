@@ -275,28 +275,28 @@ namespace Nucleus.Entities
             var playerLocalSpace = Vector2.Transform(player.Position, md);
 
             var distance = CollisionGrid.SqDistPointSegment(_beamPositions[0], new Vector2 { X = _beamPositions[0].X + _beamMainSprite.Width, Y = _beamPositions[0].Y }, playerLocalSpace);
-            if (distance < playerRad)
+            if (distance < playerRad * playerRad)
             {
                 player.HandleCollision(new CollisionInfo { Collidable = _enemyBeamCollidable });
                 return;
             }
 
             distance = CollisionGrid.SqDistPointSegment(_beamPositions[1], new Vector2 { X = _beamPositions[1].X, Y = _beamPositions[1].Y + _beamMainSprite.Width }, playerLocalSpace);
-            if (distance < playerRad)
+            if (distance < playerRad * playerRad)
             {
                 player.HandleCollision(new CollisionInfo { Collidable = _enemyBeamCollidable });
                 return;
             }
 
             distance = CollisionGrid.SqDistPointSegment(_beamPositions[2], new Vector2 { X = _beamPositions[2].X - _beamMainSprite.Width, Y = _beamPositions[2].Y}, playerLocalSpace);
-            if (distance < playerRad)
+            if (distance < playerRad * playerRad)
             {
                 player.HandleCollision(new CollisionInfo { Collidable = _enemyBeamCollidable });
                 return;
             }
 
             distance = CollisionGrid.SqDistPointSegment(_beamPositions[3], new Vector2 { X = _beamPositions[3].X, Y = _beamPositions[3].Y - _beamMainSprite.Width }, playerLocalSpace);
-            if (distance < playerRad)
+            if (distance < playerRad * playerRad)
             {
                 player.HandleCollision(new CollisionInfo { Collidable = _enemyBeamCollidable });
             }

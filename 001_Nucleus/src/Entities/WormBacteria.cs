@@ -68,6 +68,7 @@ namespace Nucleus.Entities
         {
             Sprite = Engine.Instance.LoadContent<Sprite>("Sprites\\WormBacteria");
             Direction = Vector2.UnitY;
+            _segmentExplosionEffect = _segmentExplosionEffect ?? new WormSegmentDeathExplosionEffect();
         }
 
 
@@ -112,6 +113,9 @@ namespace Nucleus.Entities
 
         private void SpawnSegment()
         {
+            var segmentCount = 0;
+            for (var segment = _head; segment != null; segment = segment.Next) segmentCount++;
+            if (segmentCount >= _maxSegments.Value) return;
             var newSegment = CreateSegment();
             newSegment.Position = _tail.Position + -_tail.Direction * 16f;
             newSegment.Direction = _tail.Direction;
@@ -203,7 +207,7 @@ namespace Nucleus.Entities
             while (section != null)
             {
                 Sprite.Color = new Color(200, 0, 0);
-                Engine.Instance.AddSpriteToScene(Position, Sprite);
+                Engine.Instance.AddSpriteToScene(section.Position, Sprite);
                 section = section.Next;
             }
         }

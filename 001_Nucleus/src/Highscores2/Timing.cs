@@ -22,7 +22,7 @@ namespace Highscores2
         /// Changes the rate at which time accumulates.
         /// </summary>
         /// <param name="mul">Value multiplies current rate of tick accumulation</param>
-        public static void AdjustRate(double mul) { _tickScale *= mul; }
+        public static void AdjustRate(double mul) { _baseTicks = NowTicks; _timer.Restart(); _tickScale *= mul; }
 
         /// <summary>
         /// Advances the clock by the specified number of ticks.

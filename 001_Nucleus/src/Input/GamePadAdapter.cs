@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using PelraFen;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -120,7 +121,7 @@ namespace Nucleus.Input
         /// </returns>
         public bool IsAnythingPressed()
         {
-            if (GamePad.GetState(_playerIndex) != _previousGamePadState)
+            if (System.Enum.GetValues(typeof(Buttons)).Cast<Buttons>().Any(button => _gamePadState.IsButtonDown(button) && _previousGamePadState.IsButtonUp(button)))
             {
                 return true;
             }

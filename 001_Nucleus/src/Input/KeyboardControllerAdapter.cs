@@ -65,7 +65,7 @@ namespace Nucleus.Input
 
         public bool IsAnythingPressed()
         {
-            if (_currentState != _previousState) { return true; }
+            if (_currentState.GetPressedKeys().Any(key => _previousState.IsKeyUp(key))) { return true; }
             
             return false;
         }

@@ -1,3 +1,4 @@
+using PelraFen;
 using PelraFen.Entities;
 using PelraFen.Processes;
 using Microsoft.Xna.Framework;
@@ -19,6 +20,7 @@ namespace Nucleus.Processes
             process._target = target;
             process._acceleration = acceleration;
             process._maxSpeed = maxSpeed;
+            process._velocity = 0;
             return process;
         }
 
@@ -26,8 +28,9 @@ namespace Nucleus.Processes
         {
             Vector2 position = _entity.Position;
             Vector2 direction = _target.Position - position;
+            if (direction == Vector2.Zero) return;
             direction.Normalize();
-            float delta = (time - StartTime)/1000f;
+            float delta = (float)GlobalState.Time.ElapsedGameTime.TotalSeconds;
             _velocity += _acceleration*delta;
             _velocity = MathHelper.Clamp(_velocity, 0, _maxSpeed);
             position += direction*_velocity*delta;

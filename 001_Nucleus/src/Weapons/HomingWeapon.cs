@@ -19,6 +19,7 @@ namespace Nucleus.Weapons
         {
             Settings = GameState.Instance.Settings.GetSettings<HomingWeaponSettings>("HomingWeapon");
             _updateComponentsPool = new Pool<Projectile, HomingProjectileUpdateComponent>(p => new HomingProjectileUpdateComponent(p));
+            _trailEffect = new HomingProjectileTrailEffect();
         }
 
         public override void PlayDestroyedEffect(Projectile projectile)

@@ -103,7 +103,7 @@ namespace Nucleus.Weapons
             }
 
             var angleToChange = 0.1f * projectileIndex;
-            angleToChange -= 0.05f * NumBullets / 2;
+            angleToChange -= 0.05f * (NumBullets - 1);
 
             projectile.Direction = new Microsoft.Xna.Framework.Vector2
                                        {

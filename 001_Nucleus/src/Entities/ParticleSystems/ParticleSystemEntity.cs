@@ -24,7 +24,7 @@ namespace Nucleus.Entities.ParticleSystems
             ParticleSystem = Engine.Instance.LoadContent<ParticleSystem>(assetName);
         }
 
-        public ParticleSystem ParticleSystem { get; private set; }
+        public ParticleSystem ParticleSystem { get; protected set; }
 
         public override void Spawn()
         {

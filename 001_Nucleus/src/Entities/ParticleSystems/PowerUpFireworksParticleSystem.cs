@@ -12,12 +12,9 @@ namespace Nucleus.Entities.ParticleSystems
             GameState.Instance.RenderLayers.EntityLayer.Add(this);
         }
 
-        public static ParticleSystem ParticleSystem { get; set; }
-
         public override void Update()
         {
             base.Update();
-            ParticleSystem.Update(GlobalState.Time);
         }
 
         public override void Draw()
