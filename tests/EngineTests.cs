@@ -1,9 +1,15 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using PelraFen;
 using PelraFen.Collision;
 using PelraFen.Effects;
 using PelraFen.Events;
+using PelraFen.Paths;
 using PelraFen.Processes;
+using PelraFen.Renderer;
+using PelraFen.ScreenManagement;
 using PelraFen.Utility;
 using Xunit;
 using Ray = PelraFen.Collision.Ray;
@@ -86,6 +92,22 @@ namespace Tests
             Assert.Equal(0, result.NumNodes);
         }
 
+        [Theory]
+        [InlineData(1000, 500, 150, 50, 0, 1, 800)] // down past the last row of a wide grid
+        [InlineData(1000, 1000, 50, 50, 1, 0, 5000)] // along a row and on past the right edge
+        [InlineData(1000, 1000, -50, 50, 0, 0, 0)] // standing still left of the grid
+        public void SweepSphereKeepsToTheCellsOfTheGrid(int width, int height, float x, float y, float dx, float dy, float length)
+        {
+            var grid = new CollisionGrid(100, width, height);
+            var hit = new Collidable(150, 50, 20, 1);
+            grid.AddObject(hit);
+            grid.Update();
+
+            var result = new CollisionCheckResult();
+            grid.SweepSphere(new Ray { Position = new Vector2(x, y), Direction = new Vector2(dx, dy), Length = length }, 5, Query, result);
+            Assert.Equal(length > 0 ? 1 : 0, result.NumNodes);
+        }
+
         [Fact]
         public void FastRandomStaysWithinItsBounds()
         {
@@ -141,6 +163,20 @@ namespace Tests
             Assert.Equal(new[] { 1, 2 }, received);
         }
 
+        [Fact]
+        public void UnsubscribingFromAnEventNobodyListensToIsHarmless()
+        {
+            EventManager.Reset();
+            var received = new List<int>();
+            EventManager.Unsubscribe<RaisedEvent>(e => { });
+            EventManager.Update();
+            EventManager.Subscribe<RaisedEvent>(e => received.Add(((RaisedEvent)e).Value));
+            EventManager.Update();
+            EventManager.RaiseEvent(RaisedEvent.New(e => e.Value = 1));
+
+            Assert.Equal(new[] { 1 }, received);
+        }
+
         private class TimedProcess : ProcessBase<TimedProcess>
         {
             public static List<string> Log = new List<string>();
@@ -173,6 +209,25 @@ namespace Tests
             ProcessManager.Update(1300);
 
             Assert.Equal(new[] { "a@0", "a@100", "b@0" }, TimedProcess.Log);
+        }
+
+        [Fact]
+        public void ACancelledChainIsPooledOnce()
+        {
+            var first = TimedProcess.New();
+            first.Duration = 1000;
+            var second = TimedProcess.New();
+            first.Then(second);
+            ProcessManager.Attach(first);
+            ProcessManager.Update(1000);
+
+            first.Cancel();
+            ProcessManager.Update(1100);
+            ProcessManager.Update(1200);
+
+            var handedOut = new HashSet<TimedProcess>();
+            for (var i = 0; i < 8; i++)
+                Assert.True(handedOut.Add(TimedProcess.New()));
         }
 
         [Fact]

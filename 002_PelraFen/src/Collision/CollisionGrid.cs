@@ -432,7 +432,7 @@ namespace PelraFen.Collision
             {
                 _interestingCells[0] = (int)(Math.Floor(ray.Position.X / _cellSize) + Math.Floor(ray.Position.Y / _cellSize) * gridCellWidth);
                 
-                return 1;
+                return _interestingCells[0] < 0 || _interestingCells[0] >= _cells.Length ? 0 : 1;
             }
 
             int interestingCells = 0;
@@ -449,11 +449,16 @@ namespace PelraFen.Collision
                 var target = ray.Position + (ray.Direction * i);
                 var cellId = (int)(Math.Floor((target.X / _cellSize)) + (Math.Floor((target.Y / _cellSize))) * gridCellWidth);
 
-                if (cellId < 0 || cellId > gridCellWidth * gridCellWidth) break; //safety for wayward rays
+                if (cellId < 0 || cellId >= _cells.Length) break; //safety for wayward rays
 
                 if (cellId != oldCell)
                 {
                     oldCell = cellId;
+
+                    if (interestingCells == _interestingCells.Length)
+                    {
+                        Array.Resize(ref _interestingCells, _interestingCells.Length * 2);
+                    }
 
                     _interestingCells[interestingCells] = cellId;
                     interestingCells++;

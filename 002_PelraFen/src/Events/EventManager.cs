@@ -46,9 +46,11 @@ namespace PelraFen.Events {
         public static void Update() {
             int count = UnsubscribedList.Count;
             for (int i = 0; i < count; i++) {
-                // Remove drops only the first matching delegate, and a type with no listener list
-                // makes the indexer throw.
-                Listeners[UnsubscribedList[i].Key].Remove(UnsubscribedList[i].Value);
+                // Remove drops only the first matching delegate; a type with no listener list has
+                // nothing to remove.
+                List<Action<IEvent>> listeners;
+                if (Listeners.TryGetValue(UnsubscribedList[i].Key, out listeners))
+                    listeners.Remove(UnsubscribedList[i].Value);
             }
 
             UnsubscribedList.Clear();

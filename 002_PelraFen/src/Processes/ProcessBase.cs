@@ -2,7 +2,7 @@
  * Base for timed processes that are pooled per derived type and can be linked into chains through
  * Next. New takes an instance from the pool and resets its run state, Initialize(time) records the
  * start time, and Update is driven by the caller. Cancel kills the process and everything chained
- * after it. OnRemoved returns the instance to the pool when ReleaseOnRemoval is set.
+ * after it, and unchains them. OnRemoved returns the instance to the pool when ReleaseOnRemoval is set.
  */
 using PelraFen.Resources;
 using PelraFen.Utility;
@@ -64,7 +64,8 @@ namespace PelraFen.Processes
 
             // The chain is walked through Next, and each follower is marked dead and given
             // OnRemoved, which pools it if ReleaseOnRemoval is set. The process itself is only
-            // marked dead, not removed.
+            // marked dead, not removed, and lets go of its chain, so the manager does not hand on
+            // to a follower already pooled.
             var processIt = Next;
             while (processIt != null)
             {
@@ -72,6 +73,7 @@ namespace PelraFen.Processes
                 processIt.OnRemoved();
                 processIt = processIt.Next;
             }
+            Next = null;
         }
 
         public static T New()
