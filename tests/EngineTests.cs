@@ -230,6 +230,90 @@ namespace Tests
                 Assert.True(handedOut.Add(TimedProcess.New()));
         }
 
+        [Theory]
+        [InlineData(AnimationRepeatBehaviour.Repeat, true, 1, 2, 0, 1, 2, 0)]
+        [InlineData(AnimationRepeatBehaviour.Stop, false, 1, 2, 2, 2, 2, 2)]
+        [InlineData(AnimationRepeatBehaviour.Reverse, true, 1, 2, 1, 0, 1, 2)]
+        public void AnAnimationShowsEveryFrameOfItsSheet(AnimationRepeatBehaviour behaviour, bool playing, params int[] frames)
+        {
+            var sprite = Sprite.New();
+            sprite.Animation = new AnimationState
+            {
+                NumFrames = 3, FramesAcross = 3, FrameWidth = 10, FrameHeight = 10, FrameRate = 10, AutoPlay = true, RepeatBehaviour = behaviour
+            };
+            var shown = new List<int>();
+            for (var time = 20; time <= 120; time += 20)
+            {
+                sprite.UpdateAnimation(time);
+                shown.Add(sprite.Animation.CurrentFrame);
+            }
+
+            Assert.Equal(frames, shown);
+            Assert.Equal(playing, sprite.Animation.AutoPlay);
+        }
+
+        [Fact]
+        public void ACloneOfASpriteWithoutAnimationHasNone()
+        {
+            var plain = Sprite.New();
+            var used = Sprite.New();
+            used.Animation = new AnimationState();
+            used.Release();
+
+            Assert.Null(plain.Clone().Animation);
+        }
+
+        private static GeometryPacket Quad()
+        {
+            return new GeometryPacket { Vertices = new Textured2DVertex[4], Indices = new short[] { 0, 1, 2, 0, 2, 3 }, NumVertices = 4, NumIndices = 6 };
+        }
+
+        [Fact]
+        public void AGeometryBatchDrawsNothingOrMoreShapesThanItFirstHeld()
+        {
+            GraphicsThread.Run(game =>
+            {
+                var batch = new GeometryBatch(game.GraphicsDevice, Quad())
+                {
+                    Effect = new ContentManager(game.Services, "Content").Load<Effect>("Shaders/Textured2D")
+                };
+                batch.Begin(Matrix.Identity);
+                batch.End();
+                Assert.Equal(0, batch.NumDrawCalls);
+
+                batch.Begin(Matrix.Identity);
+                for (var i = 0; i < 3000; i++)
+                    batch.Draw(Quad());
+                batch.End();
+                Assert.Equal(1, batch.NumDrawCalls);
+            });
+        }
+
+        [Fact]
+        public void LinearDodgeAddsToWhatIsDrawn()
+        {
+            GraphicsThread.Run(game =>
+            {
+                var device = game.GraphicsDevice;
+                using (var white = new Texture2D(device, 1, 1))
+                using (var target = new RenderTarget2D(device, 4, 4))
+                {
+                    white.SetData(new[] { Color.White });
+                    device.SetRenderTarget(target);
+                    device.Clear(new Color(100, 0, 0));
+                    var batch = new SpriteBatch(device);
+                    batch.Begin(SpriteSortMode.Immediate, PsBlendState.LinearDodge);
+                    batch.Draw(white, new Rectangle(0, 0, 4, 4), new Color(0, 100, 0));
+                    batch.End();
+                    device.SetRenderTarget(null);
+
+                    var pixels = new Color[16];
+                    target.GetData(pixels);
+                    Assert.Equal(new Color(100, 100, 0), pixels[5]);
+                }
+            });
+        }
+
         [Fact]
         public void MaterialSortKeyPacksEffectTextureAndBlendAndACloneKeepsItsOwnBindings()
         {

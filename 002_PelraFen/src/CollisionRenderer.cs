@@ -43,17 +43,15 @@ namespace PelraFen
 
         public override void DrawSolidPolygon(ref FixedArray8<Vector2> vertices, int count, Color color)
         {
-            // Each consecutive pair is one segment: (v0,v1), (v1,v2), (v2,v3) and (v3,v0), which
-            // closes a four-sided outline.
-            DebugRenderer.Current.AddVectors
-                (new List<Vector2>
-                    {
-                        vertices[0], vertices[1],
-                        vertices[1], vertices[2],
-                        vertices[2], vertices[3],
-                        vertices[3], vertices[0],
-                    }
-                    , color);
+            // Each consecutive pair is one segment: (v0,v1), (v1,v2) and so on to (v[count-1],v0),
+            // which closes an outline of count sides.
+            var outline = new List<Vector2>();
+            for (int i = 0; i < count; i++)
+            {
+                outline.Add(vertices[i]);
+                outline.Add(vertices[(i + 1) % count]);
+            }
+            DebugRenderer.Current.AddVectors(outline, color);
         }
 
         public override void DrawCircle(Vector2 center, float radius, Color color)

@@ -449,6 +449,8 @@ namespace PelraFen
                 _logger.Error("There was an error while loading the file: {0}. '{1}'", shaderName, cle.Message);
             }
 
+            if (effect == null) return 0; // id 0 means none/null.
+
             _effectCache.Add(shaderName, new KeyValuePair<int, Effect>(_engineResources.EffectCount, effect));
             _engineResources.Effects[_engineResources.EffectCount] = effect;
             _logger.Debug("Succesfully loaded shader. Effect handle is {0}", _engineResources.EffectCount);
@@ -1097,8 +1099,8 @@ namespace PelraFen
             var geometryInfo = _frameData.Geometries[_frameData.NumGeometries];    
             
             geometryInfo.Sort = (uint)(
-                        material.EffectHandle << 31 |
-                        material.TextureHandle << 26);
+                        material.EffectHandle << 19 |
+                        material.TextureHandle << 9);
 
             geometryInfo.Geometry = geometryPacket;
             geometryInfo.MaterialHandle = material.MaterialHandle;
@@ -1107,6 +1109,11 @@ namespace PelraFen
             var batch = FindGeometryBatch(geometryInfo.Hash);            
             if (batch == null)
             {
+                if (_numGeometryBatches == _geometryBatches.Length)
+                {
+                    Array.Resize(ref _geometryBatches, _numGeometryBatches * 2);
+                }
+
                 _geometryBatches[_numGeometryBatches] = new GeometryBatch(_graphicsDevice, geometryPacket);
                 ++_numGeometryBatches;
             }

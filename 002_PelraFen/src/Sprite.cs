@@ -112,10 +112,10 @@ namespace PelraFen
                     switch (_animation.RepeatBehaviour)
                     {
                         case AnimationRepeatBehaviour.Reverse:
-                            _animation.AnimationDirection *= -1;
+                            _animation.AnimationDirection = -1;
                             break;
                         case AnimationRepeatBehaviour.Repeat:
-                            _animation.CurrentFrame = 0;
+                            _animation.CurrentFrame = -1; // the step below brings it to frame 0
                             break;
                         case AnimationRepeatBehaviour.Stop:
                             _animation.AutoPlay = false;
@@ -125,10 +125,11 @@ namespace PelraFen
                 else if (_animation.CurrentFrame == 0 && 
                     _animation.RepeatBehaviour == AnimationRepeatBehaviour.Reverse)
                 {
-                    _animation.AnimationDirection *= -1;
+                    _animation.AnimationDirection = 1;
                 }
 
-                _animation.CurrentFrame += _animation.AnimationDirection;
+                if (_animation.AutoPlay)
+                    _animation.CurrentFrame += _animation.AnimationDirection;
             }
 
             int srcY = _animation.FrameHeight * (_animation.CurrentFrame / _animation.FramesAcross);
@@ -202,6 +203,10 @@ namespace PelraFen
             if (Animation != null)
             {
                 sprite.Animation = new AnimationState(Animation);
+            }
+            else
+            {
+                sprite.Animation = null;
             }
         }
     }

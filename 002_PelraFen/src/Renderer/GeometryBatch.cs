@@ -1,9 +1,9 @@
 /*
  * Batches many copies of one shape and draws them with one indexed call per shader pass. The
  * template packet given to the constructor fixes the vertex and index counts per shape, and a
- * repeating index pattern is built once from it. After that, Draw only appends each packet's
- * vertices. Calls must go Begin, then any number of Draw, then End, which sets the effect's
- * MatrixTransform and calls Flush.
+ * repeating index pattern is built from it, again at twice the size whenever Draw outgrows it.
+ * Otherwise Draw only appends each packet's vertices. Calls must go Begin, then any number of Draw,
+ * then End, which sets the effect's MatrixTransform and calls Flush.
  */
 using System;
 using Microsoft.Xna.Framework;
@@ -100,7 +100,7 @@ namespace PelraFen.Renderer {
                 for (int j = 0; j < _geometry.NumIndices; j++) {
                     // Copy i repeats the template indices shifted by i times the vertex count. For
                     // a quad template of 0,1,2,0,2,3, copy 1 becomes 4,5,6,4,6,7. The values stay
-                    // below the vertex capacity, so they fit in a short.
+                    // below the vertex capacity, so they fit in a short up to 32768 vertices.
                     _indexData[(i*_geometry.NumIndices) + j] = (short)(_geometry.Indices[j] + (_geometry.NumVertices * i));
                 }
             }
@@ -125,6 +125,8 @@ namespace PelraFen.Renderer {
             // reallocate vertex array if it is too small
             if ((_vertexCount + geometryPacket.NumVertices) > _vertices.Length) {
                 Array.Resize(ref _vertices, _vertices.Length*2);
+                _indexBufferSize *= 2;
+                CreateIndexData();
             }
 
             Array.Copy(geometryPacket.Vertices, 0, _vertices, _vertexCount, geometryPacket.NumVertices);
@@ -147,6 +149,7 @@ namespace PelraFen.Renderer {
 
         public void Flush() {
             int primitiveCount = _vertexCount / _geometry.NumVertices;
+            if (primitiveCount == 0) return;
 
             // set index buffer write position to account for vertex buffer position
             _indexBufferPosition = (_vertexBufferPosition / _geometry.NumVertices) * _geometry.NumIndices;

@@ -44,7 +44,7 @@ namespace PelraFen.Renderer
         public static BlendState LinearDodge = new BlendState
                                        {
                                            ColorSourceBlend = Blend.One,
-                                           ColorDestinationBlend = Blend.InverseSourceAlpha,
+                                           ColorDestinationBlend = Blend.One,
                                            ColorBlendFunction = BlendFunction.Add,
                                            AlphaSourceBlend = Blend.SourceAlpha,
                                            AlphaDestinationBlend = Blend.InverseSourceAlpha
