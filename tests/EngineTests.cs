@@ -230,6 +230,41 @@ namespace Tests
                 Assert.True(handedOut.Add(TimedProcess.New()));
         }
 
+        [Fact]
+        public void ACatmullRomPathIsFollowedToItsEnd()
+        {
+            var path = new CatmullRomPath(new Vector2(-100, 0), Vector2.Zero, new Vector2(100, 0), new Vector2(200, 0));
+            Assert.Equal(0f, path.Move(0).X);
+
+            // the curve is sampled a unit apart here, so each move takes ten samples
+            for (var i = 1; i <= 10; i++)
+                Assert.Equal(10f * i, path.Move(9.5f).X, 2);
+            path.Move(9.5f);
+            Assert.Equal(100f, path.Move(9.5f).X);
+        }
+
+        private class CountingScreen : GameScreen
+        {
+            public int Updates;
+
+            public override void Update(int elapsedTime)
+            {
+                Updates++;
+            }
+        }
+
+        [Fact]
+        public void TheScreenManagerUpdatesItsScreens()
+        {
+            var manager = new ScreenManager();
+            var screen = new CountingScreen();
+            manager.AddScreen(screen, null);
+            manager.Update(0);
+            manager.Update(33);
+
+            Assert.Equal(2, screen.Updates);
+        }
+
         [Theory]
         [InlineData(AnimationRepeatBehaviour.Repeat, true, 1, 2, 0, 1, 2, 0)]
         [InlineData(AnimationRepeatBehaviour.Stop, false, 1, 2, 2, 2, 2, 2)]

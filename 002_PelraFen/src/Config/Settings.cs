@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,6 +23,7 @@ namespace PelraFen.Config
                 while (!sr.EndOfStream)
                 {
                     string line = sr.ReadLine().Trim();
+                    ++lineNum;
 
                     if (line.StartsWith("#") || string.IsNullOrEmpty(line))
                         continue;
@@ -54,8 +56,6 @@ namespace PelraFen.Config
                         throw new InvalidOperationException("The settings file is corrupt on line " + lineNum);
 
                     _configValues[currBlock].Add(CreateConfigVariable(tokens[0].Trim(), tokens[1].Trim(' ', ';')));
-
-                    ++lineNum;
                 }
             }
         }
@@ -79,7 +79,7 @@ namespace PelraFen.Config
 
             if (value.Contains("."))
             {
-                return new FloatConfigVar(name, float.Parse(value));
+                return new FloatConfigVar(name, float.Parse(value, CultureInfo.InvariantCulture));
             }
 
             if (value.ToLower() == "true" || value.ToLower() == "false")

@@ -61,20 +61,24 @@ namespace PelraFen.Paths
                     
                     _precomputedPoints.Add(thisPoint);
                     _precomputedPoints.Add(nextPoint);
-                    // The chord between the two samples is the distance credited for one step in
-                    // Move.
+                    // Each point has the chord to the point after it, the distance credited for one
+                    // step in Move.
                     _precomputedDistances.Add(Vector2.Distance(thisPoint, nextPoint));
+                    _precomputedDistances.Add(Vector2.Distance(nextPoint, Vector2.CatmullRom(_currentSegment.P0, _currentSegment.P1, _currentSegment.P2, _currentSegment.P3, pos + .02f)));
                 }
 
                 _currentSegmentIndex++;
             }
+
+            // The curve's end point, which the last step reaches.
+            _precomputedPoints.Add(_currentSegment.P2);
         }
 
         public MotionData Move(float speed)
         {
             // Once the samples are used up, the last point is returned with the rotation left at
             // zero.
-            if (_currentPointIndex == _precomputedPoints.Count)
+            if (_currentPointIndex == _precomputedDistances.Count)
             {
                 return new MotionData
                 {
@@ -98,6 +102,12 @@ namespace PelraFen.Paths
                 _currentPointIndex++;
             }
             
+            // A first step too short to move stays at the first point with the rotation left at zero.
+            if (_currentPointIndex == 0)
+            {
+                return new MotionData { X = _precomputedPoints[0].X, Y = _precomputedPoints[0].Y };
+            }
+
             var heading = _precomputedPoints[_currentPointIndex] - _precomputedPoints[_currentPointIndex - 1];
             heading.Normalize();
             

@@ -20,6 +20,10 @@ namespace PelraFen.ScreenManagement
         {
         }
 
+        public virtual void Update(int elapsedTime)
+        {
+        }
+
         public virtual void Draw(GameTime gameTime)
         {
         }

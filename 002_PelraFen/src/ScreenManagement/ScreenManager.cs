@@ -1,8 +1,8 @@
 /*
  * Keeps an ordered list of game screens, wires each added screen to this manager and loads or
  * unloads its content once the manager is initialized. It is itself a pooled process, so Update
- * runs on the process tick and copies the current screens into a working list. Draw walks the
- * screens in the order they were added and skips hidden ones.
+ * runs on the process tick, copies the current screens into a working list and updates each. Draw
+ * walks the screens in the order they were added and skips hidden ones.
  */
 using System.Collections.Generic;
 using PelraFen.Processes;
@@ -34,9 +34,17 @@ namespace PelraFen.ScreenManagement
 
         public override void Update(int elapsedTime)
         {
-            // Update copies the list into a snapshot rather than working on _screens directly.
+            // Update copies the list into a snapshot rather than working on _screens directly, and
+            // updates the screens from it in the order they were added.
             _screensToUpdate.Clear();
             foreach (GameScreen screen in _screens) _screensToUpdate.Add(screen);
+
+            while (_screensToUpdate.Count > 0)
+            {
+                GameScreen screen = _screensToUpdate[0];
+                _screensToUpdate.RemoveAt(0);
+                screen.Update(elapsedTime);
+            }
 
             if (_traceEnabled)
                 TraceScreens();
