@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using PelraFen.Entities;
 using PelraFen.Steering;
 using PelraFen.Steering.Behaviours;
 using Xunit;
@@ -49,6 +50,41 @@ namespace Tests
             Assert.True(farthest > 50f);
             Assert.True(farthest < 60f);
             Assert.True(vehicle.Position.Length() < 60f);
+        }
+
+        [Fact]
+        public void NeighboursPushingEquallyFromBothSidesGiveNoSeparation()
+        {
+            var self = SimpleVehicle.New();
+            self.Forward = Vector2.UnitX;
+            var above = SimpleVehicle.New();
+            above.Position = new Vector2(0f, 2f);
+            var below = SimpleVehicle.New();
+            below.Position = new Vector2(0f, -2f);
+
+            Assert.Equal(Vector2.Zero, self.SteerForSeparation(10f, -0.5f, new List<IVehicle> { self, above, below }));
+        }
+
+        private class Steered : Entity<Steered> { }
+
+        [Fact]
+        public void AReleasedComponentTakenAgainIsNotReleasedAgain()
+        {
+            var entity = new Steered();
+            var vehicle = SimpleVehicle.New();
+            var first = new SteeringManager();
+            var released = first.CreateAndRegisterComponent(entity, vehicle);
+            first.ReleaseComponent(released);
+            first.Synchronize();
+
+            // a second game's manager takes components from the shared pool until it has the released one again
+            var second = new SteeringManager();
+            while (second.CreateAndRegisterComponent(entity, vehicle) != released) { }
+            second.Synchronize();
+
+            Assert.NotSame(released, second.CreateComponent(entity, vehicle));
+            first.Shutdown();
+            second.Shutdown();
         }
 
         [Fact]

@@ -418,9 +418,10 @@ namespace PelraFen.Steering
             if (neighbours > 0)
             {
                 // Dividing by the count keeps the direction, and Normalize then makes the result
-                // unit length.
+                // unit length; pushes that cancel out leave it zero.
                 steering /= (float)neighbours;
-                steering.Normalize();
+                if (steering != Vector2.Zero)
+                    steering.Normalize();
             }
             return steering;
         }

@@ -110,7 +110,8 @@ namespace PelraFen.Steering
                 if (component.ReleaseComponent)
                 {
                     // ReleaseComponent also set Remove, so a released component has already been
-                    // taken out of the list just above.
+                    // taken out of the list just above. Clearing the flag lets it be used again.
+                    component.ReleaseComponent = false;
                     Pool.Release(component);
                 }
             }
