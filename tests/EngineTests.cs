@@ -1,9 +1,15 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using PelraFen;
 using PelraFen.Collision;
 using PelraFen.Effects;
 using PelraFen.Events;
+using PelraFen.Paths;
 using PelraFen.Processes;
+using PelraFen.Renderer;
+using PelraFen.ScreenManagement;
 using PelraFen.Utility;
 using Xunit;
 using Ray = PelraFen.Collision.Ray;
@@ -86,6 +92,22 @@ namespace Tests
             Assert.Equal(0, result.NumNodes);
         }
 
+        [Theory]
+        [InlineData(1000, 500, 150, 50, 0, 1, 800)] // down past the last row of a wide grid
+        [InlineData(1000, 1000, 50, 50, 1, 0, 5000)] // along a row and on past the right edge
+        [InlineData(1000, 1000, -50, 50, 0, 0, 0)] // standing still left of the grid
+        public void SweepSphereKeepsToTheCellsOfTheGrid(int width, int height, float x, float y, float dx, float dy, float length)
+        {
+            var grid = new CollisionGrid(100, width, height);
+            var hit = new Collidable(150, 50, 20, 1);
+            grid.AddObject(hit);
+            grid.Update();
+
+            var result = new CollisionCheckResult();
+            grid.SweepSphere(new Ray { Position = new Vector2(x, y), Direction = new Vector2(dx, dy), Length = length }, 5, Query, result);
+            Assert.Equal(length > 0 ? 1 : 0, result.NumNodes);
+        }
+
         [Fact]
         public void FastRandomStaysWithinItsBounds()
         {
@@ -141,6 +163,20 @@ namespace Tests
             Assert.Equal(new[] { 1, 2 }, received);
         }
 
+        [Fact]
+        public void UnsubscribingFromAnEventNobodyListensToIsHarmless()
+        {
+            EventManager.Reset();
+            var received = new List<int>();
+            EventManager.Unsubscribe<RaisedEvent>(e => { });
+            EventManager.Update();
+            EventManager.Subscribe<RaisedEvent>(e => received.Add(((RaisedEvent)e).Value));
+            EventManager.Update();
+            EventManager.RaiseEvent(RaisedEvent.New(e => e.Value = 1));
+
+            Assert.Equal(new[] { 1 }, received);
+        }
+
         private class TimedProcess : ProcessBase<TimedProcess>
         {
             public static List<string> Log = new List<string>();
@@ -173,6 +209,144 @@ namespace Tests
             ProcessManager.Update(1300);
 
             Assert.Equal(new[] { "a@0", "a@100", "b@0" }, TimedProcess.Log);
+        }
+
+        [Fact]
+        public void ACancelledChainIsPooledOnce()
+        {
+            var first = TimedProcess.New();
+            first.Duration = 1000;
+            var second = TimedProcess.New();
+            first.Then(second);
+            ProcessManager.Attach(first);
+            ProcessManager.Update(1000);
+
+            first.Cancel();
+            ProcessManager.Update(1100);
+            ProcessManager.Update(1200);
+
+            var handedOut = new HashSet<TimedProcess>();
+            for (var i = 0; i < 8; i++)
+                Assert.True(handedOut.Add(TimedProcess.New()));
+        }
+
+        [Fact]
+        public void ACatmullRomPathIsFollowedToItsEnd()
+        {
+            var path = new CatmullRomPath(new Vector2(-100, 0), Vector2.Zero, new Vector2(100, 0), new Vector2(200, 0));
+            Assert.Equal(0f, path.Move(0).X);
+
+            // the curve is sampled a unit apart here, so each move takes ten samples
+            for (var i = 1; i <= 10; i++)
+                Assert.Equal(10f * i, path.Move(9.5f).X, 2);
+            path.Move(9.5f);
+            Assert.Equal(100f, path.Move(9.5f).X);
+        }
+
+        private class CountingScreen : GameScreen
+        {
+            public int Updates;
+
+            public override void Update(int elapsedTime)
+            {
+                Updates++;
+            }
+        }
+
+        [Fact]
+        public void TheScreenManagerUpdatesItsScreens()
+        {
+            var manager = new ScreenManager();
+            var screen = new CountingScreen();
+            manager.AddScreen(screen, null);
+            manager.Update(0);
+            manager.Update(33);
+
+            Assert.Equal(2, screen.Updates);
+        }
+
+        [Theory]
+        [InlineData(AnimationRepeatBehaviour.Repeat, true, 1, 2, 0, 1, 2, 0)]
+        [InlineData(AnimationRepeatBehaviour.Stop, false, 1, 2, 2, 2, 2, 2)]
+        [InlineData(AnimationRepeatBehaviour.Reverse, true, 1, 2, 1, 0, 1, 2)]
+        public void AnAnimationShowsEveryFrameOfItsSheet(AnimationRepeatBehaviour behaviour, bool playing, params int[] frames)
+        {
+            var sprite = Sprite.New();
+            sprite.Animation = new AnimationState
+            {
+                NumFrames = 3, FramesAcross = 3, FrameWidth = 10, FrameHeight = 10, FrameRate = 10, AutoPlay = true, RepeatBehaviour = behaviour
+            };
+            var shown = new List<int>();
+            for (var time = 20; time <= 120; time += 20)
+            {
+                sprite.UpdateAnimation(time);
+                shown.Add(sprite.Animation.CurrentFrame);
+            }
+
+            Assert.Equal(frames, shown);
+            Assert.Equal(playing, sprite.Animation.AutoPlay);
+        }
+
+        [Fact]
+        public void ACloneOfASpriteWithoutAnimationHasNone()
+        {
+            var plain = Sprite.New();
+            var used = Sprite.New();
+            used.Animation = new AnimationState();
+            used.Release();
+
+            Assert.Null(plain.Clone().Animation);
+        }
+
+        private static GeometryPacket Quad()
+        {
+            return new GeometryPacket { Vertices = new Textured2DVertex[4], Indices = new short[] { 0, 1, 2, 0, 2, 3 }, NumVertices = 4, NumIndices = 6 };
+        }
+
+        [Fact]
+        public void AGeometryBatchDrawsNothingOrMoreShapesThanItFirstHeld()
+        {
+            GraphicsThread.Run(game =>
+            {
+                var batch = new GeometryBatch(game.GraphicsDevice, Quad())
+                {
+                    Effect = new ContentManager(game.Services, "Content").Load<Effect>("Shaders/Textured2D")
+                };
+                batch.Begin(Matrix.Identity);
+                batch.End();
+                Assert.Equal(0, batch.NumDrawCalls);
+
+                batch.Begin(Matrix.Identity);
+                for (var i = 0; i < 3000; i++)
+                    batch.Draw(Quad());
+                batch.End();
+                Assert.Equal(1, batch.NumDrawCalls);
+            });
+        }
+
+        [Fact]
+        public void LinearDodgeAddsToWhatIsDrawn()
+        {
+            GraphicsThread.Run(game =>
+            {
+                var device = game.GraphicsDevice;
+                using (var white = new Texture2D(device, 1, 1))
+                using (var target = new RenderTarget2D(device, 4, 4))
+                {
+                    white.SetData(new[] { Color.White });
+                    device.SetRenderTarget(target);
+                    device.Clear(new Color(100, 0, 0));
+                    var batch = new SpriteBatch(device);
+                    batch.Begin(SpriteSortMode.Immediate, PsBlendState.LinearDodge);
+                    batch.Draw(white, new Rectangle(0, 0, 4, 4), new Color(0, 100, 0));
+                    batch.End();
+                    device.SetRenderTarget(null);
+
+                    var pixels = new Color[16];
+                    target.GetData(pixels);
+                    Assert.Equal(new Color(100, 100, 0), pixels[5]);
+                }
+            });
         }
 
         [Fact]
