@@ -525,7 +525,7 @@ namespace Nucleus
             _fluidSimulator.Update();
             _gameUiScene.Update();
 
-            if (MediaPlayer.PlayPosition == Songs[_currentSong].Duration)
+            if (MediaPlayer.State == MediaState.Stopped)
             {
                 MediaPlayer.Play(Songs[_currentSong]);
             }

@@ -71,7 +71,7 @@ namespace Nucleus
 
         public void Draw()
         {
-            Material material = StandardMaterials.BlackMaterial;
+            Material material = _screenMaterial;
 
             Engine.Instance.BeginScene();
             Engine.Instance.AddFullScreenQuad(ref material, _fadeInColor.Value);

@@ -40,6 +40,7 @@ namespace Nucleus
         {
             _repeatBehaviour = repeatBehaviour;
             HasStarted = start;
+            _lastEventTime = (float) GlobalState.Time.TotalGameTime.TotalMilliseconds;
             _period = period;
             _action = action;
             TimeJitter = () => 0;

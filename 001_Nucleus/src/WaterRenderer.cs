@@ -158,7 +158,7 @@ namespace Nucleus
 
             for (int i = 0; i < _vertexData.Length - width; i++)
             {
-                if (i % width == 0)
+                if (i % width == width - 1)
                 {
                     continue;
                 }
@@ -190,7 +190,7 @@ namespace Nucleus
         {
             PelraFen.Engine.Instance.AddIndexedVertexBufferToScene(_material, _vertexBuffer, _indexBuffer,
                                                                           PrimitiveType.TriangleList,
-                                                                          _vertexBufferWritePosition*_vertexData.Length,
+                                                                          (_vertexBufferWritePosition + 2) % 3 * _vertexData.Length,
                                                                           0, _vertexData.Length,
                                                                           0, GridWidth * GridHeight * 2,
                                                                           Microsoft.Xna.Framework.Graphics.BlendState.AlphaBlend,

@@ -24,6 +24,7 @@ namespace Nucleus.Config
                 while (!streamReader.EndOfStream)
                 {
                     var line = streamReader.ReadLine().Trim();
+                    numLine++;
 
                     // A comment in the conf
                     if (line.StartsWith("#") || string.IsNullOrEmpty(line))
@@ -57,8 +58,6 @@ namespace Nucleus.Config
                             throw new InvalidOperationException("The settings file is corrupt on line " + numLine);
 
                         _configValues[blockName].Add(CreateConfigVariable(splitLine[0].Trim(), splitLine[1].Trim(new[] { ' ', ';' })));
-
-                        numLine++;
                     }
                 }
             }

@@ -72,7 +72,7 @@ namespace Nucleus.Entities
             _buildingParticleSystem = Engine.Instance.LoadContent<ParticleSystem>("particles/armouredCarrierInside");
             ((CircleAreaEmitterShape) _buildingParticleSystem.GetEmitter("Emitter 1").EmitterShape).Radius = 50f;
             _releasingParticleSystem                                                                       = Engine.Instance.LoadContent<ParticleSystem>("particles/armouredCarrierInside");
-            ((CircleAreaEmitterShape) _buildingParticleSystem.GetEmitter("Emitter 1").EmitterShape).Radius = 50f;
+            ((CircleAreaEmitterShape) _releasingParticleSystem.GetEmitter("Emitter 1").EmitterShape).Radius = 50f;
 
             Settings = GameState.Instance.Settings.GetSettings<BacteriaSettings>("ArmouredCarrier");
 

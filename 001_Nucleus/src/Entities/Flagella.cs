@@ -146,6 +146,7 @@ namespace Nucleus.Entities
                 var newVelocity = SpinePoints[i].Velocity;
                 Vector2.Lerp(ref newVelocity, ref offset, 0.1f, out newVelocity);
                 newVelocity.Normalize();
+                SpinePoints[i].Velocity = newVelocity;
 
                 SpinePoints[i].Position += newVelocity*_spineSpeed;
             }
@@ -173,7 +174,7 @@ namespace Nucleus.Entities
                 normal.Normalize();
 
                 width = InitialWidth - ((0.15f) * c);
-                float oscOffset = _oscillationValues[c / 2];
+                float oscOffset = _oscillationValues[c];
 
                 offsetX = SpinePoints[c].Position.X + normal.X * (width / 2) + oscOffset * normal.X;
                 offsetY = SpinePoints[c].Position.Y + normal.Y * (width / 2) + oscOffset * normal.Y;

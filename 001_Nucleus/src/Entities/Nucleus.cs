@@ -151,7 +151,7 @@ namespace Nucleus.Entities
             get { return _storedEnergy/_settings.MaximumEnergy.Value*100; }
             set
             {
-                _storedEnergy += value;
+                _storedEnergy = value/100*_settings.MaximumEnergy.Value;
                 if (_storedEnergy > _settings.MaximumEnergy.Value)
                 {
                     _storedEnergy = _settings.MaximumEnergy.Value;

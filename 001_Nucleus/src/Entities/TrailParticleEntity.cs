@@ -83,7 +83,7 @@ namespace Nucleus.Entities
 
             //Damp the velocity over time till we come to a stop
             Velocity -= VelocityDamping;
-            var velocity = (Position - _previousPosition)*dt;
+            var velocity = (Position - _previousPosition)/dt;
 
             var timeLeft = _timeLeftOver + dt;
             var timeUsed = -_timeLeftOver;

@@ -89,7 +89,7 @@ namespace Nucleus.Levels
 
             if (OverHowLong > 0)
             {
-                _nextReleaseTime = (int)(StartTime + ((float)(OverHowLong) / (float)NumToRelease) * _releasedSoFar);
+                _nextReleaseTime = (int)(((float)(OverHowLong) / (float)NumToRelease) * (_releasedSoFar + 1));
             }
 
             return entity;
@@ -112,7 +112,7 @@ namespace Nucleus.Levels
 
             if (OverHowLong > 0)
             {
-                _nextReleaseTime = StartTime + (OverHowLong / NumToRelease);
+                _nextReleaseTime = (OverHowLong / NumToRelease);
             }
         }
     }

@@ -20,6 +20,7 @@ namespace Nucleus.Processes
         public override void Update(int time)
         {
             var dir = _target.Position - _entity.Position;
+            if (dir == Vector2.Zero) return;
             dir.Normalize();
             _entity.Direction = dir;
         }

@@ -32,7 +32,7 @@ namespace Nucleus.Screens
 		public override void LoadContent()
 		{
 			_gameOverFont = Engine.Instance.CreateSpriteFontFromFile("fonts/neuropolitical_60");
-			var size = Engine.Instance.MeasureText("GAME OVER", _gameOverFont);
+			var size = Engine.Instance.MeasureText(GameOverString, _gameOverFont);
 
 			_gameOverStringPosition = new Vector2((Engine.Instance.GetScreenWidth() / 2) - size.X / 2,
 				103f);
@@ -42,6 +42,7 @@ namespace Nucleus.Screens
 			ProcessManager.Attach(process);
 
 			EventManager.Subscribe<PlayAgainEvent>(RemoveScreen);
+			_becameVisibleTime = (int)GlobalState.Time.TotalGameTime.TotalMilliseconds;
 
 			IsLoaded = true;
 			Visible = true;

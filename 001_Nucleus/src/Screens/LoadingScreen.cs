@@ -179,7 +179,7 @@ namespace Nucleus.Screens
 				list.Add(Entity<TheBlob>.New());
 				list.Add(Entity<Energy>.New());
 				list.Add(Entity<Light>.New());
-				PercentLoaded = (int)(80 + ((float)i / 30.0f) * 20.0f);
+				PercentLoaded = (int)(80 + ((float)i / 30.0f) * 10.0f);
 			}
 
 			list.Add(Entity<WaveIntroText>.New());

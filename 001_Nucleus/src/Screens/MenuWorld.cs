@@ -94,7 +94,7 @@ namespace Nucleus.Screens
             _largeAmbientLight.Sprite.Color = new Color(223, 106, 12, 255);
             _largeAmbientLight.Exposure.Value = 0.31f;
             _largeAmbientLight.Decay = 1;
-            cyanLight.Density = 10.6f;
+            _largeAmbientLight.Density = 10.6f;
 
             _largeAmbientLight.Radius = 2000;
             _largeAmbientLight.DrawLightShaftsEffect = true;

@@ -75,6 +75,7 @@ namespace Nucleus.Weapons
                 newDir.Normalize();
 
                 Projectile.Direction = Vector2.Reflect(Projectile.Direction, newDir);
+                Projectile.Position = center - newDir * (GameState.Instance.World.WorldRadius - 10);
             }
         }
 
