@@ -118,6 +118,7 @@ namespace Tests
             {
                 var resources = typeof(Engine).GetField("_engineResources", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                 var processes = typeof(PelraFen.Processes.ProcessManager).GetField("_processes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+                var action = typeof(Nucleus.Processes.Repeat).GetField("_action", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                 int effects = 0, running = 0;
                 for (var game = 0; game < 5; game++)
                 {
@@ -126,7 +127,10 @@ namespace Tests
                         Play.Frame(Keys.Right);
                     var table = resources.GetValue(Engine.Instance);
                     var count = (int)table.GetType().GetField("EffectCount").GetValue(table);
-                    var attached = ((System.Collections.IList)processes.GetValue(null)).OfType<Nucleus.Processes.Repeat>().Count();
+                    // an energy ring that a kill left floats for 15 s, so its particles' process is left out while it lives
+                    var rings = Play.Entities<Energy>();
+                    var attached = ((System.Collections.IList)processes.GetValue(null)).OfType<Nucleus.Processes.Repeat>()
+                        .Count(r => !(action.GetValue(r) is System.Action a && a.Target is Energy ring && rings.Contains(ring)));
                     if (game == 1)
                         (effects, running) = (count, attached);
                     if (game > 1)
