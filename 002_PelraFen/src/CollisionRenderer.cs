@@ -25,7 +25,7 @@ namespace PelraFen
 
             // Copies all eight slots of the fixed-size array into a list, because AddVectors takes
             // a List<Vector2>.
-            var transformer =
+            var polygon =
                 new List<Vector2>
                 {
                     vertices[0],
@@ -38,7 +38,7 @@ namespace PelraFen
                     vertices[7]
                 };
 
-            DebugRenderer.Current.AddVectors(transformer, color);
+            DebugRenderer.Current.AddVectors(polygon, color);
         }
 
         public override void DrawSolidPolygon(ref FixedArray8<Vector2> vertices, int count, Color color)

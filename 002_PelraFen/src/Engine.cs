@@ -997,23 +997,23 @@ namespace PelraFen
 
         private unsafe bool RenderSprites(RenderCommand* cmd, bool spriteBeginCalled)
         {
-            Rectangle?  destRect;
-            var         destiny = new Rectangle();
+            Rectangle?  sourceRectangle;
+            var         destinationRectangle = new Rectangle();
             var         currentSort = uint.MaxValue;
 
             for (var i = cmd->FrameDataPointer; i < (cmd->FrameDataPointer + cmd->NumItems); ++i)
             {
-                destRect = null;
+                sourceRectangle = null;
                 var spriteInfo = _frameData.Sprites[i];
                 var material = _engineResources.Materials[spriteInfo.MaterialHandle];
                                                 
                 var sourceRect = spriteInfo.HasTexCoords ? new Rectangle(spriteInfo.U, spriteInfo.V, spriteInfo.TexWidth, spriteInfo.TexHeight) : default(Rectangle?);
-                destRect = sourceRect;
+                sourceRectangle = sourceRect;
                 {
-                    destiny.X = (int)spriteInfo.Position.X;
-                    destiny.Y = (int)spriteInfo.Position.Y;
-                    destiny.Width = spriteInfo.Width;
-                    destiny.Height = spriteInfo.Height;                    
+                    destinationRectangle.X = (int)spriteInfo.Position.X;
+                    destinationRectangle.Y = (int)spriteInfo.Position.Y;
+                    destinationRectangle.Width = spriteInfo.Width;
+                    destinationRectangle.Height = spriteInfo.Height;                    
                 }
                 
                 if (spriteInfo.Sort == currentSort)
@@ -1029,8 +1029,8 @@ namespace PelraFen
                     material.SetEffectParameterValues();
                     _spriteBatch.Draw(
                         (Texture2D)_engineResources.Textures[spriteInfo.TextureHandle],
-                        destiny,
-                        destRect,
+                        destinationRectangle,
+                        sourceRectangle,
                         spriteInfo.Color,
                         spriteInfo.Rotation,
                         spriteInfo.Origin,
@@ -1071,8 +1071,8 @@ namespace PelraFen
 
                     _spriteBatch.Draw(
                         (Texture2D)_engineResources.Textures[spriteInfo.TextureHandle],
-                        destiny,
-                        destRect,
+                        destinationRectangle,
+                        sourceRectangle,
                         spriteInfo.Color,
                         spriteInfo.Rotation,
                         spriteInfo.Origin,

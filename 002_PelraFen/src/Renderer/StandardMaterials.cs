@@ -35,11 +35,11 @@ namespace PelraFen.Renderer
             data[3] = a;
 
             var handle = engine.CreateTexture(textureName, 1, 1, ref data);
-            var blue = new Material { TextureHandle = handle };
+            var material = new Material { TextureHandle = handle };
 
-            engine.RegisterMaterial(blue);
+            engine.RegisterMaterial(material);
 
-            return blue;
+            return material;
         }
     }
 }
