@@ -61,7 +61,7 @@ namespace Nucleus.Entities
             Sprite.Depth = 0;
             MaskSprite = Engine.Instance.LoadContent<Sprite>("Sprites/NucleusLightShaftsMask").Clone(false);
             MaskSprite.ChangeTexture(Engine.Instance.LoadTextureFromFile("textures/nucleusLightShaftsMask"));
-            MaskMatrixTranformBinding = (MatrixEffectParameterBinding) MaskSprite.Material.FindEffectParameterBinding("MatrixTransform");
+            MaskMatrixTransformBinding = (MatrixEffectParameterBinding) MaskSprite.Material.FindEffectParameterBinding("MatrixTransform");
             _maskSprite2= Engine.Instance.LoadContent<Sprite>("Sprites/NucleusLightShaftsMask").Clone(false);
             _maskSprite2.ChangeTexture(Engine.Instance.LoadTextureFromFile("textures/nucleusLightShaftsMask"));
             

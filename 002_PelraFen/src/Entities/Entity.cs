@@ -31,7 +31,7 @@ namespace PelraFen.Entities
         private Sprite _sprite;
         protected Sprite MaskSprite;
 
-        protected MatrixEffectParameterBinding MaskMatrixTranformBinding;
+        protected MatrixEffectParameterBinding MaskMatrixTransformBinding;
 
         #endregion
 

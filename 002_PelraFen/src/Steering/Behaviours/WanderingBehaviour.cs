@@ -6,7 +6,7 @@ namespace PelraFen.Steering.Behaviours
     public class WanderingBehaviour : SteeringBehaviourBase<WanderingBehaviour>
     {
         private float _wanderSide;
-        private float _wanderForard;
+        private float _wanderForward;
 
         public float WanderSide
         {
@@ -20,15 +20,15 @@ namespace PelraFen.Steering.Behaviours
             }
         }
 
-        public float WanderForard
+        public float WanderForward
         {
             get
             {
-                return _wanderForard;
+                return _wanderForward;
             }
             set
             {
-                _wanderForard = value;
+                _wanderForward = value;
             }
         }
      
@@ -37,7 +37,7 @@ namespace PelraFen.Steering.Behaviours
             if (!IsEnabled)
                 return Vector2.Zero;
 
-            return SteeringBehaviours.SteerForWander(vehicle, ref _wanderSide, ref _wanderForard) * 200.0f;
+            return SteeringBehaviours.SteerForWander(vehicle, ref _wanderSide, ref _wanderForward) * 200.0f;
         }
         
         public override void DebugDraw(Renderer.DebugRenderer renderer)
