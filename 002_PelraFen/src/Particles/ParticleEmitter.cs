@@ -131,17 +131,17 @@ namespace PelraFen.Particles
         {
             if (_firstNewParticle < _firstFreeParticleIndex)
             {
-                Engine.Instance.SetDynamicVertexBufferData(_vertexBufferHandle, _firstNewParticle*28*4, _particles, _firstNewParticle*4,
-                                                           (_firstFreeParticleIndex - _firstNewParticle)*4, 28, SetDataOptions.NoOverwrite);
+                Engine.Instance.SetDynamicVertexBufferData(_vertexBufferHandle, _firstNewParticle*ParticleVertex.SizeInBytes*4, _particles, _firstNewParticle*4,
+                                                           (_firstFreeParticleIndex - _firstNewParticle)*4, ParticleVertex.SizeInBytes, SetDataOptions.NoOverwrite);
             }
             else
             {
-                Engine.Instance.SetDynamicVertexBufferData(_vertexBufferHandle, _firstNewParticle*28*4, _particles, _firstNewParticle*4,
-                                                           (_settings.MaxParticles - _firstNewParticle)*4, 28,
+                Engine.Instance.SetDynamicVertexBufferData(_vertexBufferHandle, _firstNewParticle*ParticleVertex.SizeInBytes*4, _particles, _firstNewParticle*4,
+                                                           (_settings.MaxParticles - _firstNewParticle)*4, ParticleVertex.SizeInBytes,
                                                            SetDataOptions.NoOverwrite);
 
                 if (_firstFreeParticleIndex > 0)
-                    Engine.Instance.SetDynamicVertexBufferData(_vertexBufferHandle, 0, _particles, 0, _firstFreeParticleIndex*4, 28,
+                    Engine.Instance.SetDynamicVertexBufferData(_vertexBufferHandle, 0, _particles, 0, _firstFreeParticleIndex*4, ParticleVertex.SizeInBytes,
                                                                SetDataOptions.NoOverwrite);
             }
 
