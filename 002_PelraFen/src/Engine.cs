@@ -268,8 +268,7 @@ namespace PelraFen
         {
             _logger.Info("Loading content file: {0}", assetName);
 
-            var result = _contentManagers.Peek().Load<T>(assetName, loadNew);
-            return result;
+            return _contentManagers.Peek().Load<T>(assetName, loadNew);
         }
 
         #endregion
@@ -308,7 +307,7 @@ namespace PelraFen
             var texture = _contentManagers.Peek().Load<Texture2D>(textureName);
             _logger.Debug("Loaded texture");
 
-            _textureCache.Add(textureName, new KeyValuePair<int, Texture>((int)_engineResources.TextureCount, texture));
+            _textureCache.Add(textureName, new KeyValuePair<int, Texture>(_engineResources.TextureCount, texture));
             _engineResources.Textures[_engineResources.TextureCount] = texture;
             return _engineResources.TextureCount++;
         }

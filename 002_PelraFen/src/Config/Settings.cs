@@ -96,7 +96,7 @@ namespace PelraFen.Config
             if (!_configValues.TryGetValue(blockName, out block))
                 throw new IndexOutOfRangeException("There is no configuration block called " + blockName + ".");
 
-            T settingStruct = default(T) == null ? new T() : new T();
+            T settingStruct = new T();
             object boxedSettings = settingStruct;
 
             foreach (var field in typeof(T).GetFields())

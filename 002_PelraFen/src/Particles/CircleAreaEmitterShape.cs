@@ -25,8 +25,7 @@ namespace PelraFen.Particles
             // rather than bunching them at the centre; half the points fall within about 0.71 of
             // Radius.
             double r = System.Math.Sqrt(random.NextDouble()) * Radius;
-            Vector2 p = new Vector2((float)(System.Math.Cos(angle) * r + Position.X), (float)(System.Math.Sin(angle) * r + Position.Y));
-            return p;
+            return new Vector2((float)(System.Math.Cos(angle) * r + Position.X), (float)(System.Math.Sin(angle) * r + Position.Y));
         }
     }
 }

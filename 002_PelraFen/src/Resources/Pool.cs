@@ -40,8 +40,7 @@ namespace PelraFen.Resources
         {
             // The object released longest ago is reused first; an empty queue calls the factory
             // instead.
-            T newinst = _queue.Count > 0 ? _queue.Dequeue() : _newRoutine();
-            return newinst;
+            return _queue.Count > 0 ? _queue.Dequeue() : _newRoutine();
         }
 
         public void Release(T item)
@@ -86,8 +85,7 @@ namespace PelraFen.Resources
         {
             // An object taken from the queue ignores param, so the argument only affects newly
             // created objects.
-            T newinst = _queue.Count > 0 ? _queue.Dequeue() : _newRoutine(param);
-            return newinst;
+            return _queue.Count > 0 ? _queue.Dequeue() : _newRoutine(param);
         }
 
         public void Release(T item)
