@@ -19,8 +19,8 @@ namespace PelraFen.Particles
 
         public Vector2 GetPosition(FastRandom random)
         {
-            double a = random.NextDouble();
-            double angle = a*MathHelper.TwoPi;
+            double normalizedSample = random.NextDouble();
+            double angle = normalizedSample*MathHelper.TwoPi;
             // Taking the square root of the uniform value spreads points evenly over the area
             // rather than bunching them at the centre; half the points fall within about 0.71 of
             // Radius.

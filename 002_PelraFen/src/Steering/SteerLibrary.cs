@@ -176,9 +176,9 @@ namespace PelraFen.Steering
             float minTime = minTimeToCollision;
             Vector2 otherPosition = Vector2.Zero, ourPosition = Vector2.Zero;
 
-            foreach (TVehicle aq in others)
+            foreach (TVehicle vehicle in others)
             {
-                IVehicle other = (IVehicle)aq;
+                IVehicle other = (IVehicle)vehicle;
                 // The comparison is by reference, so the vehicle skips itself when it is in the
                 // list.
                 if (other != this)
@@ -319,9 +319,9 @@ namespace PelraFen.Steering
         /// </summary>
         public Vector2 SteerToAvoidCloseNeighbors<TVehicle>(float minSeparationDistance, List<TVehicle> others) where TVehicle : IVehicle
         {
-            foreach (TVehicle aq in others)
+            foreach (TVehicle vehicle in others)
             {
-                IVehicle CurrentVehicle = (IVehicle)aq;
+                IVehicle CurrentVehicle = (IVehicle)vehicle;
                 if (CurrentVehicle != this)
                 {
                     // sum of radii and testing minSeparation value.
@@ -597,10 +597,10 @@ namespace PelraFen.Steering
             float time = distance / menace.Speed;
 
             // revise how long it will take.
-            float tooLong = time > maxPredictionTime ? maxPredictionTime : time;
+            float revisedTime = time > maxPredictionTime ? maxPredictionTime : time;
 
             // predict a position that we will be in taking that much time to figure it out.
-            Vector2 target = menace.PredictFuturePosition(tooLong);
+            Vector2 target = menace.PredictFuturePosition(revisedTime);
 
             // flee from that target position
             return SteerForFlee(target);
