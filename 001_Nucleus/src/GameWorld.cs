@@ -354,11 +354,11 @@ namespace Nucleus
                 return;
             }
             var waveAssetName = "wave" + (_level.CurrentWaveIndex + 1);
-            var help = Entity<WaveIntroText>.New();
-            help.Sprite = Engine.Instance.LoadContent<Sprite>("sprites/waves/" + waveAssetName);
+            var waveIntroText = Entity<WaveIntroText>.New();
+            waveIntroText.Sprite = Engine.Instance.LoadContent<Sprite>("sprites/waves/" + waveAssetName);
 
             var spawn = EventBase<SpawnEntityEvent>.New();
-            spawn.Entity = help;
+            spawn.Entity = waveIntroText;
             EventManager.RaiseEvent(spawn);
         }
 

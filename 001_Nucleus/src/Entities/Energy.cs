@@ -75,7 +75,7 @@ namespace Nucleus.Entities
             _emitterProcess.Cancel();
         }
 
-        public override void HandleCollision(CollisionInfo collidable)
+        public override void HandleCollision(CollisionInfo collisionInfo)
         {
             if (_state == EnergyState.Collected)
             {

@@ -31,7 +31,7 @@ namespace Nucleus.Entities
         private readonly CollisionCheckResult _areaCheckResult;
         private readonly ParticleSystem _particleEffect;
         private double _lastUpdate;
-        private readonly Sprite _maskSprite2;
+        private readonly Sprite _counterRotatingMaskSprite;
         private readonly List<IEntity> _activeBeamTargets;
         private Light _light;
         private readonly ParticleSystem _manaTransferParticleSystem;
@@ -62,8 +62,8 @@ namespace Nucleus.Entities
             MaskSprite = Engine.Instance.LoadContent<Sprite>("Sprites/NucleusLightShaftsMask").Clone(false);
             MaskSprite.ChangeTexture(Engine.Instance.LoadTextureFromFile("textures/nucleusLightShaftsMask"));
             MaskMatrixTranformBinding = (MatrixEffectParameterBinding) MaskSprite.Material.FindEffectParameterBinding("MatrixTransform");
-            _maskSprite2= Engine.Instance.LoadContent<Sprite>("Sprites/NucleusLightShaftsMask").Clone(false);
-            _maskSprite2.ChangeTexture(Engine.Instance.LoadTextureFromFile("textures/nucleusLightShaftsMask"));
+            _counterRotatingMaskSprite= Engine.Instance.LoadContent<Sprite>("Sprites/NucleusLightShaftsMask").Clone(false);
+            _counterRotatingMaskSprite.ChangeTexture(Engine.Instance.LoadTextureFromFile("textures/nucleusLightShaftsMask"));
             
             _halo = Engine.Instance.LoadContent<ParticleSystem>("particles/nucleusHalo");
 
@@ -266,7 +266,7 @@ namespace Nucleus.Entities
             UpdateParticleSystems();
 
             MaskSprite.Rotation += 0.001f;
-            _maskSprite2.Rotation -= 0.001f;
+            _counterRotatingMaskSprite.Rotation -= 0.001f;
 
             _manaTransferParticleSystem.Update(GlobalState.Time);
 
@@ -366,7 +366,7 @@ namespace Nucleus.Entities
         public override void DrawMask()
         {
             Engine.Instance.AddSpriteToScene(Position, MaskSprite);
-            Engine.Instance.AddSpriteToScene(Position, _maskSprite2);
+            Engine.Instance.AddSpriteToScene(Position, _counterRotatingMaskSprite);
         }
 
         /// <summary>

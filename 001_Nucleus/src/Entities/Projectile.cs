@@ -54,7 +54,7 @@ namespace Nucleus.Entities
             Engine.Instance.AddSpriteToScene(Position, Sprite);
         }
 
-        public override void HandleCollision(CollisionInfo collidable)
+        public override void HandleCollision(CollisionInfo collisionInfo)
         {
             Parent.PlayDestroyedEffect(this);
             Destroy();

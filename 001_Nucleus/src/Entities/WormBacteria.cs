@@ -137,9 +137,9 @@ namespace Nucleus.Entities
             {
                 segment.Update();
                 Vector2 remainingDirection = position - segment.Position;
-                Vector2 issue = previous - segment.Position;
+                Vector2 directionToPrevious = previous - segment.Position;
                 Vector2 direction;
-                Vector2.Lerp(ref remainingDirection, ref issue, 0.5f, out direction);
+                Vector2.Lerp(ref remainingDirection, ref directionToPrevious, 0.5f, out direction);
                 direction.Normalize();
                 float distance;
                 Vector2 segmentPosition = segment.Position;

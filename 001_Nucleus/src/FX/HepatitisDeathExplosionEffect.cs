@@ -54,7 +54,7 @@ namespace Nucleus.FX
 
         public void Trigger(Vector2 position, Vector2 direction)
         {
-            for (int index = _explosionEffect.Emitters.Count, i = 0; i < index; i++)
+            for (int emitterCount = _explosionEffect.Emitters.Count, i = 0; i < emitterCount; i++)
             {
                 _emitterShape.Position = position;
                 _explosionEffect.Emitters[i].Emit();

@@ -27,7 +27,7 @@ namespace Nucleus.Scenes
         private int _halfScreenWidth;
 
         private Sprite _powerOverlayTexture;
-        private Sprite _powerOverlayTexture2;
+        private Sprite _additivePowerOverlayTexture;
         private IPropertyAnimator<Color> _powerMeterColor;
         private Color _powerMeterSafeColor = Color.FromNonPremultiplied(43, 124, 211, 255);
         private Color _powerMeterDangerColor = Color.Red;
@@ -37,7 +37,7 @@ namespace Nucleus.Scenes
         private float _nucleusHealthOnPreviousFrame;
         private int _colorTransitionDuration = 400;
         private double _lastColorChangeTime;
-        private Sprite _mineSprite2;
+        private Sprite _additiveMineSprite;
         private int _mineCountFont;
 
         public GameUiScene()
@@ -59,8 +59,8 @@ namespace Nucleus.Scenes
             _nucleusHealthOnPreviousFrame = GameState.Instance.Nucleus.Health;
             _shipSprite = Engine.Instance.LoadContent<Sprite>("sprites/hudship").Clone();
             _mineSprite = Engine.Instance.LoadContent<Sprite>("sprites/hudmine").Clone();
-            _mineSprite2 = Engine.Instance.LoadContent<Sprite>("sprites/hudmine").Clone(true);
-            _mineSprite2.Material.BlendStateHandle = AdditiveBlendStateHandle;
+            _additiveMineSprite = Engine.Instance.LoadContent<Sprite>("sprites/hudmine").Clone(true);
+            _additiveMineSprite.Material.BlendStateHandle = AdditiveBlendStateHandle;
 
             int screenMarginHeight = (Engine.Instance.GetScreenHeight() - Engine.Instance.GetSafeScreenHeight()) / 2;
             _halfScreenWidth = Engine.Instance.GetScreenWidth() / 2;
@@ -71,8 +71,8 @@ namespace Nucleus.Scenes
             _mineCountPosition = new Vector2(_minesPosition.X + 34, 146);
 
             _powerOverlayTexture = Engine.Instance.LoadContent<Sprite>("sprites/powerOverlay");
-            _powerOverlayTexture2 = Engine.Instance.LoadContent<Sprite>("sprites/powerOverlay").Clone(true);
-            _powerOverlayTexture2.Material.BlendStateHandle = AdditiveBlendStateHandle;
+            _additivePowerOverlayTexture = Engine.Instance.LoadContent<Sprite>("sprites/powerOverlay").Clone(true);
+            _additivePowerOverlayTexture.Material.BlendStateHandle = AdditiveBlendStateHandle;
 
             _powerMeterColor = PropertyAnimator<Color>.Create();
             _powerMeterColor.Value = _powerMeterSafeColor;
@@ -87,7 +87,7 @@ namespace Nucleus.Scenes
             _nucleusPowerBar.Update();
 
             _mineSprite.Rotation += 0.01f;
-            _mineSprite2.Rotation += 0.01f;
+            _additiveMineSprite.Rotation += 0.01f;
 
             if (_nucleusHealthOnPreviousFrame != GameState.Instance.Nucleus.Health)
             {
@@ -130,8 +130,8 @@ namespace Nucleus.Scenes
             Engine.Instance.AddStringToScene(GameState.Instance.Lives.ToString(), _livesPosition, Color.White, _mineCountFont);
             Engine.Instance.AddStringToScene(GameState.Instance.Lives.ToString(), _livesPosition, Color.White, _mineCountFont);
             Engine.Instance.AddSpriteToScene(_minesPosition, _mineSprite);
-            Engine.Instance.AddSpriteToScene(_minesPosition, _mineSprite2);
-            Engine.Instance.AddSpriteToScene(_minesPosition, _mineSprite2);
+            Engine.Instance.AddSpriteToScene(_minesPosition, _additiveMineSprite);
+            Engine.Instance.AddSpriteToScene(_minesPosition, _additiveMineSprite);
 
             
             Engine.Instance.AddStringToScene(GameState.Instance.MineCount.ToString(), _mineCountPosition, Color.White, _mineCountFont);
@@ -140,7 +140,7 @@ namespace Nucleus.Scenes
             _nucleusPowerBar.Draw(GameState.Instance.Camera.Projection);
 
             Engine.Instance.AddSpriteToScene(Vector2.Zero, _powerOverlayTexture);
-            Engine.Instance.AddSpriteToScene(Vector2.Zero, _powerOverlayTexture2);
+            Engine.Instance.AddSpriteToScene(Vector2.Zero, _additivePowerOverlayTexture);
 
             SceneDefinition.Transform = GameState.Instance.Camera.Projection;
             foreach (var entity in GameState.Instance.RenderLayers.UiLayer)

@@ -83,8 +83,8 @@ namespace Nucleus.Screens
                 return;
             }
 
-            var gameOver = new GameCompletedScreen();
-            this.Manager.AttachScreen(gameOver);
+            var gameCompleted = new GameCompletedScreen();
+            this.Manager.AttachScreen(gameCompleted);
 
             var highscore = new HighScoreScreen(this._highScores);
             this.Manager.AttachScreen(highscore);

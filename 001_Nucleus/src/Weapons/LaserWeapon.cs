@@ -16,7 +16,7 @@ namespace Nucleus.Weapons
     {
         readonly Pool<Projectile, ProjectileUpdateComponent> _updateComponents;
         private readonly Sprite _sprite;
-        private readonly PelraFen.Particles.ParticleSystem _ps;
+        private readonly PelraFen.Particles.ParticleSystem _trailParticleSystem;
         private readonly SoundEffect _soundEffect;
         private readonly Repeat _particleTrailsProcess;
 
@@ -26,7 +26,7 @@ namespace Nucleus.Weapons
             _updateComponents = new Pool<Projectile, ProjectileUpdateComponent>(p => new ProjectileUpdateComponent(p));
             _sprite = Engine.Instance.LoadContent<Sprite>("Sprites\\LaserProjectile");
             _soundEffect = Engine.Instance.LoadContent<SoundEffect>("sounds/laser");
-            _ps = Engine.Instance.LoadContent<PelraFen.Particles.ParticleSystem>("Particles/LaserProjectileTrail");
+            _trailParticleSystem = Engine.Instance.LoadContent<PelraFen.Particles.ParticleSystem>("Particles/LaserProjectileTrail");
 
             _particleTrailsProcess = Repeat.Create(UpdateParticleTrails, 16);
             ProcessManager.Attach(_particleTrailsProcess);
@@ -65,7 +65,7 @@ namespace Nucleus.Weapons
 
         private void UpdateParticleTrails()
         {
-            _ps.Update(GlobalState.Time);
+            _trailParticleSystem.Update(GlobalState.Time);
         }
 
         public override void PlayDestroyedEffect(Projectile projectile)
@@ -87,7 +87,7 @@ namespace Nucleus.Weapons
             // spawn a particle trail
             var particleTrail = Entity<TrailParticleEntity>.New();
             particleTrail.Position = projectile.Position;
-            particleTrail.ParticleSystem = _ps;
+            particleTrail.ParticleSystem = _trailParticleSystem;
             particleTrail.ParticlesPerSecond = 50;
             projectile.Trail = particleTrail;
             var spawnParticleSystemEvent = EventBase<SpawnEntityEvent>.New();
@@ -129,7 +129,7 @@ namespace Nucleus.Weapons
 
         public override void Update()
         {
-            _ps.Update(GlobalState.Time);
+            _trailParticleSystem.Update(GlobalState.Time);
             UseEnergyIfInBoostMode();
             FiredThisFrame = false;
         }
@@ -145,7 +145,7 @@ namespace Nucleus.Weapons
 
         public override void DrawWeaponEffects()
         {
-            _ps.Render(GameState.Instance.Camera.Transform);
+            _trailParticleSystem.Render(GameState.Instance.Camera.Transform);
         }
     }
 }

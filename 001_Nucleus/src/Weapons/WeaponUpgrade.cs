@@ -39,7 +39,7 @@ namespace Nucleus.Weapons
 			if (handler != null) handler(this, e);
 		}
 
-		public override void HandleCollision(CollisionInfo collider)
+		public override void HandleCollision(CollisionInfo collisionInfo)
 		{
 			OnWeaponUpgradeCollected(EventArgs.Empty);
 			_weapon.Upgrade();

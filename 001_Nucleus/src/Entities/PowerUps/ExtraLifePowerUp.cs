@@ -52,16 +52,16 @@ namespace Nucleus.Entities.PowerUps
 
             LifeUpPickUpEffect lifeUpEffect = LifeUpPickUpEffect.New();
             
-            SpawnEntityEvent e = SpawnEntityEvent.New();
-            e.Entity = lifeUpEffect;
-            EventManager.RaiseEvent(e);
+            SpawnEntityEvent spawnLifeUpEffect = SpawnEntityEvent.New();
+            spawnLifeUpEffect.Entity = lifeUpEffect;
+            EventManager.RaiseEvent(spawnLifeUpEffect);
 
             PowerUpCollectedEffect collectedEffect = PowerUpCollectedEffect.New();
             collectedEffect.Position = Position;
 
-            SpawnEntityEvent ee = SpawnEntityEvent.New();
-            ee.Entity = collectedEffect;
-            EventManager.RaiseEvent(ee);
+            SpawnEntityEvent spawnCollectedEffect = SpawnEntityEvent.New();
+            spawnCollectedEffect.Entity = collectedEffect;
+            EventManager.RaiseEvent(spawnCollectedEffect);
 
             Dead = true;
         }
