@@ -22,7 +22,7 @@ namespace Nucleus.Entities
         private float _shieldEntityRotation;
         private const int ShieldEntityCount = 10;
         private const int ShieldEntityRadius = 300;
-        private static readonly LocalityQueryProximityDatabase<IVehicle> PromimityDatabase =
+        private static readonly LocalityQueryProximityDatabase<IVehicle> ProximityDatabase =
             new LocalityQueryProximityDatabase<IVehicle>(GameState.Instance.World.WorldCenter, new Vector2((GameState.Instance.World.WorldRadius - 100f) * 2f, (GameState.Instance.World.WorldRadius - 100f) * 2f), new Vector2(100f, 100f));
 
         public bool Shielded { get; set; }
@@ -104,7 +104,7 @@ namespace Nucleus.Entities
             base.Activate();
             Health = (int)(Health * Scale);
             CollisionsActive = true;
-            ((ProximityVehicle)SteeringVehicle).Init(PromimityDatabase);
+            ((ProximityVehicle)SteeringVehicle).Init(ProximityDatabase);
             SteeringComponent = GameContext.Current.SteeringManager.CreateAndRegisterComponent(this, SteeringVehicle);
         }
 

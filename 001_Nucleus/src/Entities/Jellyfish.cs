@@ -72,7 +72,7 @@ namespace Nucleus.Entities
             _tailParticlesTriggerProcess.ReleaseOnRemoval = false;
         }
 
-        private static readonly LocalityQueryProximityDatabase<IVehicle> PromimityDatabase =
+        private static readonly LocalityQueryProximityDatabase<IVehicle> ProximityDatabase =
         new LocalityQueryProximityDatabase<IVehicle>(GameState.Instance.World.WorldCenter, new Vector2(GameState.Instance.World.WorldRadius*2, GameState.Instance.World.WorldRadius*2), new Vector2(100, 100));
 
         public override void Spawn()
@@ -99,7 +99,7 @@ namespace Nucleus.Entities
 
             _proximityVehicle.Position = Position;
             _proximityVehicle.RegenerateOrthonormalBasisUF(new Vector2(0.3f, 0.9f));
-            _proximityVehicle.Init(PromimityDatabase);
+            _proximityVehicle.Init(ProximityDatabase);
             
             _proximityVehicle.SetBehaviours(_flockingBehaviour, _followTargetBehaviour, _stayInsideCircleBehaviour);
             SteeringComponent = GameContext.Current.SteeringManager.CreateAndRegisterComponent(this, _proximityVehicle);

@@ -103,7 +103,7 @@ namespace Nucleus.Entities
                 if (!_explosionPending && _collisionResults.NumNodes > 0)
                 {
                     //start the whole thing
-                    StartExposionProcess();
+                    StartExplosionProcess();
                 }
             }
             
@@ -137,7 +137,7 @@ namespace Nucleus.Entities
             }
         }
 
-        private void StartExposionProcess()
+        private void StartExplosionProcess()
         {
             _light = Entity<Light>.New();
             _light.Position = Position;

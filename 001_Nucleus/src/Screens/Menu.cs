@@ -30,7 +30,7 @@ namespace Nucleus.Screens
             _menuItems[0].ScaleUp();
         }
 
-        public void Destory()
+        public void Destroy()
         {
             EventManager.UnsubscribeAll(this);
         }

@@ -56,7 +56,7 @@ namespace Nucleus.Screens
         public override void UnloadContent()
         {
             base.UnloadContent();
-            _menu.Destory();
+            _menu.Destroy();
             Manager.InputManager.PopInputMap();
         }
 

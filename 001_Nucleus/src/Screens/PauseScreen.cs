@@ -33,7 +33,7 @@ namespace Nucleus.Screens
 		public override void UnloadContent()
 		{
 			base.UnloadContent();
-			_menu.Destory();
+			_menu.Destroy();
 		}
 
 		private void Quit()
