@@ -464,7 +464,7 @@ namespace Nucleus
             energy.Amount = bacteria.ManaAmount;
             energy.Particles = _energyParticles.ParticleSystem;
             energy.PickedUpParticles = _energyPickedUpParticles.ParticleSystem;
-            energy.Position = ((IEntity)bacteria).Position;
+            energy.Position = bacteria.Position;
             var spawn = EventBase<SpawnEntityEvent>.New();
             spawn.Entity = energy;
             EventManager.RaiseEvent(spawn);

@@ -71,7 +71,7 @@ namespace Nucleus.Entities
          
         public override void DebugDraw(DebugRenderer renderer)
         {
-            renderer.AddCircle(((CircularObstacle)(((IObstacle)Obstacle))).Center.X, ((CircularObstacle)(((IObstacle)Obstacle))).Center.Y, ((CircularObstacle)(((IObstacle)Obstacle))).Radius, 32, Color.Green);
+            renderer.AddCircle(((CircularObstacle)Obstacle).Center.X, ((CircularObstacle)Obstacle).Center.Y, ((CircularObstacle)Obstacle).Radius, 32, Color.Green);
             if (_vehicle != null)
             {
                 renderer.AddVectors(new List<Vector2>() { _vehicle.Position, _vehicle.Position + _avoidanceVector }, Color.Green);

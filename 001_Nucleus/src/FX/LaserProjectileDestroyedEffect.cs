@@ -17,7 +17,7 @@ namespace Nucleus.FX
         {
             _explosionEffect = ParticleSystemsManager.CreateSystem();
 
-            var sparkParticleMaterial = (ParticleMaterial) ((Material) GameMedia.SparkParticleMaterial).Clone();
+            var sparkParticleMaterial = (ParticleMaterial) GameMedia.SparkParticleMaterial.Clone();
             ParticleEmitterSettings sparkParticleEmitterSettings = GetEmitterSettings(sparkParticleMaterial);
             _emitterShape           = new ConeEmitterShape() { ConeWidth = MathHelper.PiOver4 };
             sparkParticleEmitterSettings.EmitterShape = _emitterShape;
