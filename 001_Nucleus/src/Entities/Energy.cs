@@ -28,12 +28,11 @@ namespace Nucleus.Entities
             Sprite.Color = Color.FromNonPremultiplied(243, 219, 58, 255);
             CollisionCircle = new BoundingCircle { Radius = 100f };
             ContactDamage = 0;
-            var collisionFilter = new CollisionFilter
+            CollisionFilter = new CollisionFilter
                                   {
                                       Category = CollisionFilters.EnergyCategory,
                                       Mask = CollisionFilters.EnergyMask
                                   };
-            CollisionFilter = collisionFilter;
             CausesDamageOnImpact = false;
             Collidable = true;
 

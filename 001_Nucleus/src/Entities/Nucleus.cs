@@ -96,13 +96,12 @@ namespace Nucleus.Entities
                 };
             ContactDamage = 100000;
 
-            var collisionFilter = new CollisionFilter()
+            CollisionFilter = new CollisionFilter()
                 {
                     CollisionGroup = CollisionFilters.PlayerItemsGroup,
                     Category = CollisionFilters.NucleusCategory,
                     Mask = CollisionFilters.NucleusMask,
                 };
-            CollisionFilter = collisionFilter;
             _areaCheckResult = new CollisionCheckResult();
 
             InitializeBeams();
@@ -140,8 +139,7 @@ namespace Nucleus.Entities
             };
             _beamCollisionCheckResults = new CollisionCheckResult();
             _beamSprite = Engine.Instance.LoadContent<Sprite>("sprites/nucleusBeamMain").Clone(false);
-            var c2 = new Color(64, 192, 194, 0);
-            _beamSprite.Color = c2;
+            _beamSprite.Color = new Color(64, 192, 194, 0);
             _beamCollidable = new NucleusBeamCollidable();
         }
 

@@ -11,14 +11,12 @@ namespace Nucleus.Entities
         {
             CollisionCircle = new BoundingCircle { Radius = 16f };
 
-            var filter = new CollisionFilter
+            CollisionFilter = new CollisionFilter
             {
                 CollisionGroup = CollisionFilters.PlayerItemsGroup,
                 Category = CollisionFilters.ProjectileCategory,
                 Mask = CollisionFilters.ProjectileMask
             };
-
-            CollisionFilter = filter;
         }
 
         public Weapon Parent { get; set; }

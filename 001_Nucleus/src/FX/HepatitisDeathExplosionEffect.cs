@@ -25,7 +25,7 @@ namespace Nucleus.FX
 
         private ParticleEmitterSettings GetSparkEmitterSettings(ParticleMaterial material)
         {
-            ParticleEmitterSettings ringEmitterSettings = new ParticleEmitterSettings
+            return new ParticleEmitterSettings
             {
                 Duration = 500,
                 DurationRandomness = 0.5f,
@@ -48,8 +48,6 @@ namespace Nucleus.FX
                 MaxRotateSpeed = 0f,
                 MaxParticles = 500
             };
-            
-            return ringEmitterSettings;
         }
 
         public void Trigger(Vector2 position, Vector2 direction)

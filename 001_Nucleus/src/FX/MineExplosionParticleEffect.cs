@@ -25,7 +25,7 @@ namespace Nucleus.FX
         {
             ParticleMaterial material = (ParticleMaterial)GameMedia.StarParticleMaterial.Clone();
 
-            ParticleEmitterSettings starEmitterSettings = new ParticleEmitterSettings
+            return new ParticleEmitterSettings
             {
                 Duration = 1500,
                 DurationRandomness = 0.5f,
@@ -49,14 +49,13 @@ namespace Nucleus.FX
                 MaxRotateSpeed = 0.14f,
                 MaxParticles = 100
             };
-            return starEmitterSettings;
         }
 
         private static ParticleEmitterSettings GetRingExplosionSettings()
         {
             ParticleMaterial material = (ParticleMaterial) GameMedia.RoundParticleMaterial.Clone();
 
-            ParticleEmitterSettings ringEmitterSettings = new ParticleEmitterSettings
+            return new ParticleEmitterSettings
             {
                 Duration = 500,
                 DurationRandomness = 0.5f,
@@ -80,7 +79,6 @@ namespace Nucleus.FX
                 MaxRotateSpeed = 0f,
                 MaxParticles = 500
             };
-            return ringEmitterSettings;
         }
 
         public void Trigger(Vector2 position, Vector2 direction)

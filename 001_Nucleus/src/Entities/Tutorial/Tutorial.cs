@@ -33,8 +33,7 @@ namespace Nucleus.Entities.Tutorial
             _intro.OnCollected = ShowRemainingQuestionMarks;
             SpawnEntity(_intro);
 
-            var fullscreenColor = Color.Transparent;
-            _fullscreenFadeColor = new AnimatableValue<Color>(fullscreenColor);
+            _fullscreenFadeColor = new AnimatableValue<Color>(Color.Transparent);
 
             GameState.Instance.RenderLayers.UiLayer.Add(this);
         }
