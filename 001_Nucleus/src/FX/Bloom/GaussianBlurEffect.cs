@@ -93,7 +93,7 @@ namespace Nucleus.FX.Bloom
         /// </summary>
         static float ComputeGaussian(float n)
         {
-            return (float)(1.0 / Math.Sqrt(2 * Math.PI * BlurAmount) * Math.Exp(-(n * n) / (2 * 5 * 5)));
+            return (float)(1.0 / Math.Sqrt(2 * Math.PI * BlurAmount) * Math.Exp(-(n * n) / (2 * BlurAmount * BlurAmount)));
         }
     }
 }
