@@ -198,13 +198,13 @@ namespace Nucleus.Entities
                 spawnEvent.Entity = sparksEntity;
                 EventManager.RaiseEvent(spawnEvent);
 
-                var shockWaveentity = Entity<OneShotParticleEntity>.New();
-                shockWaveentity.Lifetime = _explosionShockWave.LongestDuration;
-                shockWaveentity.ParticleSystem = _explosionShockWave;
-                shockWaveentity.Position = Position;
-                shockWaveentity.RenderParticles = true;
+                var shockWaveEntity = Entity<OneShotParticleEntity>.New();
+                shockWaveEntity.Lifetime = _explosionShockWave.LongestDuration;
+                shockWaveEntity.ParticleSystem = _explosionShockWave;
+                shockWaveEntity.Position = Position;
+                shockWaveEntity.RenderParticles = true;
                 spawnEvent = SpawnEntityEvent.New();
-                spawnEvent.Entity = shockWaveentity;
+                spawnEvent.Entity = shockWaveEntity;
                 EventManager.RaiseEvent(spawnEvent);
 
                 if (_currentState != null)
