@@ -11,14 +11,12 @@ namespace Nucleus.Entities
         {
             CollisionCircle = new BoundingCircle { Radius = 16f };
 
-            var filter = new CollisionFilter
+            CollisionFilter = new CollisionFilter
             {
                 CollisionGroup = CollisionFilters.PlayerItemsGroup,
                 Category = CollisionFilters.ProjectileCategory,
                 Mask = CollisionFilters.ProjectileMask
             };
-
-            CollisionFilter = filter;
         }
 
         public Weapon Parent { get; set; }
@@ -54,7 +52,7 @@ namespace Nucleus.Entities
             Engine.Instance.AddSpriteToScene(Position, Sprite);
         }
 
-        public override void HandleCollision(CollisionInfo collidable)
+        public override void HandleCollision(CollisionInfo collisionInfo)
         {
             Parent.PlayDestroyedEffect(this);
             Destroy();

@@ -25,7 +25,7 @@ namespace Nucleus.FX
 
         private ParticleEmitterSettings GetSparkEmitterSettings(ParticleMaterial material)
         {
-            ParticleEmitterSettings ringEmitterSettings = new ParticleEmitterSettings
+            return new ParticleEmitterSettings
             {
                 Duration = 500,
                 DurationRandomness = 0.5f,
@@ -48,13 +48,11 @@ namespace Nucleus.FX
                 MaxRotateSpeed = 0f,
                 MaxParticles = 500
             };
-            
-            return ringEmitterSettings;
         }
 
         public void Trigger(Vector2 position, Vector2 direction)
         {
-            for (int index = _explosionEffect.Emitters.Count, i = 0; i < index; i++)
+            for (int emitterCount = _explosionEffect.Emitters.Count, i = 0; i < emitterCount; i++)
             {
                 _emitterShape.Position = position;
                 _explosionEffect.Emitters[i].Emit();
